@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Welnonex.Log;
 using Welnonex;
-using Utility = Welnonex.Utility;
 using Welnonex.Dingtalk;
 using Welnonex.WxWork;
 using Microsoft.EntityFrameworkCore;

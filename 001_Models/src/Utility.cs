@@ -1,4 +1,7 @@
 using SkiaSharp;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 public class Utility
 {

@@ -10,49 +10,42 @@ namespace AspNetCore
     
     #nullable restore
     #line 1 "E:\米安斯软件\00_综合应用\10_virualx_console\source\prirovia.Views\Views\_ViewImports.cshtml"
-    using prirovia.Views;
     
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 2 "E:\米安斯软件\00_综合应用\10_virualx_console\source\prirovia.Views\Views\_ViewImports.cshtml"
-    using cc.coreplp;
     
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 3 "E:\米安斯软件\00_综合应用\10_virualx_console\source\prirovia.Views\Views\_ViewImports.cshtml"
-    using cc.coreplp.ext;
     
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 4 "E:\米安斯软件\00_综合应用\10_virualx_console\source\prirovia.Views\Views\_ViewImports.cshtml"
-    using cc.coreplp.api;
     
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 5 "E:\米安斯软件\00_综合应用\10_virualx_console\source\prirovia.Views\Views\_ViewImports.cshtml"
-    using cc.coreplp.xaop;
     
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 6 "E:\米安斯软件\00_综合应用\10_virualx_console\source\prirovia.Views\Views\_ViewImports.cshtml"
-    using prirovia.Logic;
     
     #line default
     #line hidden
     #nullable disable
     #nullable restore
     #line 7 "E:\米安斯软件\00_综合应用\10_virualx_console\source\prirovia.Views\Views\_ViewImports.cshtml"
-    using prirovia.Modes;
     
     #line default
     #line hidden

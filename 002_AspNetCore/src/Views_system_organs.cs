@@ -3,12 +3,10 @@
 namespace AspNetCore
 {
     #line 2 "\Views\system\organs.cshtml"
-    using prirovia.Public.Constant;
     
     #line default
     #line hidden
     #line 3 "\Views\system\organs.cshtml"
-    using prirovia.Public.Tools;
     
     #line default
     #line hidden

@@ -8,7 +8,6 @@ namespace AspNetCore
     #line default
     #line hidden
     #line 1 "/Views/system/role.cshtml"
-    using core;
 
     #line default
     #line hidden

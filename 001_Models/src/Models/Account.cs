@@ -364,7 +364,7 @@ namespace Models
                         Logs.Add(rlt.data.wkey, rlt.data.sid, "account", "login", rlt.data.sid, "用户【" + account + "】登录成功！", clientip, db);
                         db.Attach(rlt.data);
                         rlt.data.sessiontos = "";
-                        rlt.data.sessionkey = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLower();
+                        rlt.data.sessionkey = System.Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLower();
                         db.Entry(rlt.data).Property(o => o.sessiontos).IsModified = true;
                         db.Entry(rlt.data).Property(o => o.sessionkey).IsModified = true;
                         db.SaveChanges();
@@ -438,7 +438,7 @@ namespace Models
             if (account != null)
             {
                 account.sessiontos = string.IsNullOrEmpty(to) ? "" : to;
-                account.sessionkey = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLower();
+                account.sessionkey = System.Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLower();
                 db.Update(account);
                 if (db.SaveChanges() > 0)
                 {

@@ -35,6 +35,16 @@ namespace Models
         public int https {get;set;}
         public int sort {get;set;}
 
+        [StringLength(50)]
+        public string token {get;set;}
+
+        [NotMapped]
+        public string mini_host {get;set;}
+        [NotMapped]
+        public int mini_https {get;set;}
+        [NotMapped]
+        public string https_apps {get;set;}
+
         /// <summary>
 		/// 列表
 		/// </summary>

@@ -51,5 +51,16 @@ namespace Models
         public string authority {get;set;}
 
         public int sort {get;set;}
+
+        [NotMapped]
+        public string mini_link {get;set;}
+
+        /// <summary>
+        /// 小程序链接：未设置mini_link时沿用菜单本身
+        /// </summary>
+        public AppMenu miniFrom(string host)
+        {
+            return this;
+        }
     }
 }

@@ -612,7 +612,7 @@ namespace Models
             this.scheme_content = wfruntime.ToSchemeJson();
             if (notice != null)
             {
-                notice.Invoke("1234");
+                notice.Invoke(this.id);
             }
             return "";
         }

@@ -4,10 +4,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Welnonex;
 using Welnonex.Dingtalk;
-using Welnonex.XConfig;
-using Welnonex.Dingtalk.Api;
 using Welnonex.Dingtalk.Models;
-using Welnonex.Dingtalk.Response;
 using Welnonex.XServer;
 namespace WebSite.Controllers
 {
@@ -18,7 +15,7 @@ namespace WebSite.Controllers
             base.OnActionExecuting(filterContext);
             try
             {
-                var tks = Encryptor.AesDecrypt(base.GetCookies("token"), Utility.CookieSafe).SplitBy("#");
+                var tks = Encryptor.AesDecrypt(base.GetCookies("token"), Utility.SessionEncryptKey).SplitBy("#");
                 if (tks.Length == 2)
                 {
                     if (now < tks[1].ToLong())
@@ -69,7 +66,7 @@ namespace WebSite.Controllers
                             account.sessionkey = Guid.NewGuid().ToString("N");
                             ctx.Update(account);
                             ctx.SaveChangesAsync();
-                            filterContext.HttpContext.Response.Cookies.Append("token", Encryptor.AesEncrypt(account.sid + "#" + (now+7200).ToString(), Utility.CookieSafe));
+                            filterContext.HttpContext.Response.Cookies.Append("token", Encryptor.AesEncrypt(account.sid + "#" + (now+7200).ToString(), Utility.SessionEncryptKey));
                             filterContext.Result = Json(new ValueResult<bool>(true));
                             return;
                         }

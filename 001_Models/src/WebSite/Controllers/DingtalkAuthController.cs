@@ -5,10 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Welnonex;
 using Welnonex.Dingtalk;
-using Welnonex.XConfig;
-using Welnonex.Dingtalk.Api;
 using Welnonex.Dingtalk.Models;
-using Welnonex.Dingtalk.Response;
 using Welnonex.XServer;
 namespace WebSite.Controllers
 {
@@ -59,7 +56,7 @@ namespace WebSite.Controllers
                 var wsession = db.Account.Where(o => o.sid == _sid && o.wkey == wkey.wkey).Select(o=>o.sessionkey).AsEnumerable().FirstOrDefault();
                 pars.Add(new KeyValuePair<string, string>("ehost", Request.Host.Value));
                 pars.Add(new KeyValuePair<string, string>("wsession", wsession));
-                redirect = Common.CreateUrl(true, app.app, app.host, redirect, pars.ToArray());
+                redirect = Welnonex.XServer.Common.CreateUrl(true, app.app, app.host, redirect, pars.ToArray());
                 #endregion
             }
             return Redirect(redirect);

@@ -4,9 +4,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using WebSite.Models;
+using Models;
 using Welnonex;
-using Welnonex.XCore;
 
 namespace WebSite.Controllers
 {

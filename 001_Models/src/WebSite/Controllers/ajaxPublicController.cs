@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Welnonex.IO;
-using Welnonex.XCore;
 
 namespace WebSite.Controllers
 {

@@ -9,8 +9,6 @@ using Welnonex.Flow;
 using Welnonex.Mvc;
 using Welnonex.OpenApi;
 using Welnonex.Text;
-using Welnonex.XCenter.Caches;
-using Welnonex.XCore;
 
 namespace WebSite.Controllers
 {

@@ -1,10 +1,10 @@
 using Microsoft.AspNetCore.Mvc;
+using System.Linq;
 using Models;
 using Welnonex;
 using Welnonex.Mvc;
 using Welnonex.OpenApi;
 using Welnonex.Text;
-using Welnonex.XCore;
 
 namespace WebSite.Controllers
 {

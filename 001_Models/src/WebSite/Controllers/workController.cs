@@ -2,7 +2,6 @@ using System;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Welnonex;
-using Welnonex.XConfig;
 using Welnonex.Text;
 using Welnonex.XServer;
 using Welnonex.WxWork;
@@ -20,8 +19,8 @@ namespace WebSite.Controllers
         public override void OnActionExecuting(ActionExecutingContext filterContext)
         {
             base.OnActionExecuting(filterContext);
-            openid = Encryptor.AesDecrypt(GetCookies("openid"), Utility.CookieSafe);
-            userid = Encryptor.AesDecrypt(GetCookies("userid"), Utility.CookieSafe);
+            openid = Encryptor.AesDecrypt(GetCookies("openid"), Utility.SessionEncryptKey);
+            userid = Encryptor.AesDecrypt(GetCookies("userid"), Utility.SessionEncryptKey);
             WxWorkCorpId = Models.Setting.Get(wkey.wkey, "WxWorkCorpId", "", db);
             WxWorkAgentId = Models.Setting.Get(wkey.wkey, "WxWorkAgentId", "", db);
             WxWorkAgentSecret = Models.Setting.Get(wkey.wkey, "WxWorkAgentSecret", "", db);
@@ -76,14 +75,14 @@ namespace WebSite.Controllers
             {
                 return ErrorMsg("微信授权获取失败");
             }
-            Response.Cookies.Append("openid", Encryptor.AesEncrypt(openid, Utility.CookieSafe));
+            Response.Cookies.Append("openid", Encryptor.AesEncrypt(openid, Utility.SessionEncryptKey));
             if(string.IsNullOrEmpty(userid))
             {
                 Response.Cookies.Delete("userid");
             }
             else
             {
-                Response.Cookies.Append("userid", Encryptor.AesEncrypt(userid, Utility.CookieSafe));
+                Response.Cookies.Append("userid", Encryptor.AesEncrypt(userid, Utility.SessionEncryptKey));
             }
             string query = GetCookies("query");
             var path = Request.Path.Value.Replace("/work_auth", "").TrimEnd('/');
@@ -125,14 +124,14 @@ namespace WebSite.Controllers
             {
                 return ErrorMsg("微信授权获取失败");
             }
-            Response.Cookies.Append("openid", Encryptor.AesEncrypt(openid, Utility.CookieSafe));
+            Response.Cookies.Append("openid", Encryptor.AesEncrypt(openid, Utility.SessionEncryptKey));
             if (string.IsNullOrEmpty(userid))
             {
                 Response.Cookies.Delete("userid");
             }
             else
             {
-                Response.Cookies.Append("userid", Encryptor.AesEncrypt(userid, Utility.CookieSafe));
+                Response.Cookies.Append("userid", Encryptor.AesEncrypt(userid, Utility.SessionEncryptKey));
             }
             string query = GetCookies("query");
             var path = Request.Path.Value.Replace("/work_webauth", "").TrimEnd('/');

@@ -56,9 +56,12 @@ namespace Welnonex.Flow
                 decimal right = decimal.Parse(frmDataJson.GetValue(dataCompare.FieldName).ToString());
                 switch (dataCompare.Operation)
                 {
-                    // "=" compares the text, so "5" and "5.0" are not equal.
+                    // "=" and "!=" compare the text, so "5" and "5.0" are not equal.
                     case "=":
                         bl &= dataCompare.Value == frmDataJson.GetValue(dataCompare.FieldName).ToString();
+                        break;
+                    case "!=":
+                        bl &= dataCompare.Value != frmDataJson.GetValue(dataCompare.FieldName).ToString();
                         break;
                     // The form value is on the left of the operator. With Value "1000" and ">", a
                     // form value of 1500 passes.

@@ -55,7 +55,7 @@ namespace Welnonex.Flow
             {
                 result.message = "流程必须有结束节点";
             }
-            else if (nodes.Count(a => a.Value.type.Contains("end")) == 0)
+            else if (nodes.Count(a => a.Value.type == FlowNode.FORK) != nodes.Count(a => a.Value.type == FlowNode.JOIN))
             {
                 result.message = "分支/合并节点数量必须一致";
             }

@@ -32,7 +32,9 @@ namespace prirovia.Tests
             Environment.SetEnvironmentVariable("WLN_CONNSTR_MYSQL", ConnStr(Db));
             Environment.SetEnvironmentVariable("WLN_XSAPP_SERVICE", "");
             Environment.SetEnvironmentVariable("ASPNETCORE_TEST_CONTENTROOT_PRIROVIA", Root);
-            Environment.SetEnvironmentVariable("WLN_STUB_DIRECTORY", Path.Combine(Root, "tests", "data", "directory.json"));
+            var directory = Path.Combine(Path.GetTempPath(), "prirovia-directory-" + Db + ".json");
+            File.Copy(Path.Combine(Root, "tests", "data", "directory.json"), directory, true);
+            Environment.SetEnvironmentVariable("WLN_STUB_DIRECTORY", directory);
             ResetDatabase(Db);
             using (var db = new Models.MyContext())
             {

@@ -56,7 +56,7 @@ public class Caches
             }
             string CorpId = Models.Setting.Get(wkey, "WxWorkCorpId", db);
             string AgentId = Models.Setting.Get(wkey, "WxWorkAgentId", db);
-			string AppSecret = Models.Setting.Get(wkey, "WxWorkAppSecret", db);
+			string AppSecret = Models.Setting.Get(wkey, "WxWorkAgentSecret", db);
 			var client = new Welnonex.WxWork.Client(CorpId, AgentId, AppSecret);
 			if (client.HasAccessToken)
 			{

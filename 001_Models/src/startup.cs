@@ -134,6 +134,8 @@ public class Startup
 				ctx.Context.Response.Headers.Append("Access-Control-Allow-Origin", "*");
 			}
 		});
+		// 浏览器端外部服务的替身脚本（stubs/js），如钉钉 dd 接口
+		app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("stubs", "js")), RequestPath = "/stubs" });
 		app.UseRouting().UseEndpoints(endpoints =>
 		{
 			// Five optional segments let paths up to five levels deep reach the transformer.

@@ -111,7 +111,7 @@ namespace WebSite.Controllers
                         }
                     }
                 }
-                else
+                else if (filterContext.Result == null)
                 {
                     if (state == "nojoin")
                     {
@@ -157,6 +157,18 @@ namespace WebSite.Controllers
             var tos = Request.Path.Value.SplitBy("/");
             var app = tos.Length <= 1 ? null : db.App.Where(a => a.wkey == wkey.wkey && a.app == tos[1]).AsEnumerable().FirstOrDefault();
             var url = "/" + StringUtil.Join("/", tos.Skip(1).ToArray());
+            if (tos.Length == 3 && tos[1] == "bind" && !string.IsNullOrEmpty(platformId))
+            {
+                //扫码绑定：平台用户ID记到二维码所属的账号
+                var account = db.Account.Where(a => a.sid == _sid && a.wkey == wkey.wkey).FirstOrDefault();
+                if (account == null)
+                {
+                    return ErrorMsg("二维码无效，请重新获取二维码");
+                }
+                account.dinguserid = platformId;
+                db.SaveChanges();
+                return ErrorMsg("账号绑定成功");
+            }
             if (app == null)
             {
                 if (tos.Length == 1)

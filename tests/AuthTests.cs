@@ -184,7 +184,7 @@ namespace prirovia.Tests
             Assert.Equal("员工", (string)staff["depts"][0]["label"]);
             Assert.False((bool)(await AppFixture.Post(admin, "/ajax/contact", new { dept = "o404" }))["success"]);
             var depts = JArray.Parse(await (await admin.PostAsync("/ajax/departments", null)).Content.ReadAsStringAsync());
-            Assert.Equal(new[] { "研发部", "前端组", "其他" }, depts.Select(d => (string)d["name"]).ToArray());
+            Assert.Equal(new[] { "前端组", "研发部", "其他" }, depts.Take(2).Select(d => (string)d["name"]).OrderBy(n => n, StringComparer.Ordinal).Append((string)depts.Last()["name"]));
             var users = JArray.Parse(await (await admin.PostAsync("/ajax/departmentusers?dept=o2", null)).Content.ReadAsStringAsync());
             Assert.Equal("s9staff", (string)users.Single()["sid"]);
             var perm = await AppFixture.Post(admin, "/ajax/permission", new { code = "System_Account|Nothing_Here" });

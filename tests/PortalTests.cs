@@ -75,9 +75,19 @@ namespace prirovia.Tests
             var client = await app.Admin("home.test", "t00000005");
             Assert.Contains(System.Text.Encodings.Web.HtmlEncoder.Default.Encode("系统管理员"), await client.GetStringAsync("/"));
             var menu = JArray.Parse(await client.GetStringAsync("/menu"));
+            Assert.Equal("系统", (string)menu[0]["title"]);
             var names = menu.SelectTokens("$..name").Select(t => (string)t).ToList();
             Assert.Contains("管理中心", names);
-            Assert.Contains("用户账号", names);
+            Assert.Contains("用户账号", (string)menu.SelectToken("$..items[?(@.name == '管理中心')]").ToString());
+            using (var db = new Models.MyContext())
+            {
+                db.Account.Add(new Models.Account { id = db.NewId(), wkey = "t00000005", sid = "member5", account = "member", password = Welnonex.Encryptor.Md5Encryptor32(AppFixture.Pwd("member1"), 2), role = "Member", state = 1 });
+                db.SaveChanges();
+            }
+            await AppFixture.Post(anonymous, "/login?do=login", new { account = "member", password = AppFixture.Pwd("member1") });
+            var member = JArray.Parse(await anonymous.GetStringAsync("/menu")).SelectTokens("$..name").Select(t => (string)t).ToList();
+            Assert.Contains("用户中心", member);
+            Assert.DoesNotContain("管理中心", member);
         }
     }
 }

@@ -134,6 +134,7 @@ public class Startup
 				ctx.Context.Response.Headers.Append("Access-Control-Allow-Origin", "*");
 			}
 		});
+		if (Directory.Exists(Welnonex.IO.PathTool.Map("node_modules"))) app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("node_modules")), RequestPath = "/lib" });
 		app.UseRouting().UseEndpoints(endpoints =>
 		{
 			// Five optional segments let paths up to five levels deep reach the transformer.

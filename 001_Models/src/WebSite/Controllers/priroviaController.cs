@@ -70,7 +70,8 @@ namespace WebSite.Controllers
         [NoLogin]
         public IActionResult login()
         {
-            if (method == "login")
+            // 登录页以 POST 提交到 location.pathname，不带 do 参数
+            if (method == "login" || (string.IsNullOrEmpty(method) && Request.Method == "POST"))
             {
                 try
                 {
@@ -171,7 +172,8 @@ namespace WebSite.Controllers
             ViewBag.OrganName = Models.Setting.Get(wkey.wkey, "OrganName", "示例软件", db);
             ViewBag.VerifyCode = Models.Setting.Get(wkey.wkey, "VerifyCode", "false", db);
             ViewBag.SystemName = Models.Setting.Get(wkey.wkey, "SystemName", "EMI业务管理系统", db);
-            ViewBag.LoginBgUrl = string.IsNullOrEmpty(bgimg) ? string.IsNullOrEmpty(stype) ? Utility.OemAssets("loginbg", wkey.oem) : "" : bgimg;
+            ViewBag.Assets = Utility.CdnAssets(wkey.wkey, Request.Host.ToString());
+            ViewBag.LoginBg = string.IsNullOrEmpty(bgimg) ? string.IsNullOrEmpty(stype) ? Utility.OemAssets("loginbg", wkey.oem) : "" : bgimg;
             ViewBag.MiitICP = string.IsNullOrEmpty(miit) ? "" : " &nbsp;<a href=\"https://beian.miit.gov.cn\" target=\"_blank\">" + miit + "</a>";
             return View("login" + stype);
         }
@@ -658,6 +660,12 @@ namespace WebSite.Controllers
                     controlmore = new List<object>() { };
                     controlmore.Add(new { name = "功能菜单", list = datasource });
                 }
+            }
+            if (!mobile)
+            {
+                // 首页视图按 title/items/sublist/action 读取菜单
+                var groups = Newtonsoft.Json.Linq.JArray.FromObject(controlmore).Select(g => new { title = (string)g["name"], items = g["list"].Select(i => new { name = (string)i["name"], icon = (string)i["icon"], action = (string)i["link"], sublist = (i["list"] ?? i["children"])?.Select(a => new { name = (string)a["name"], icon = (string)a["icon"], action = (string)a["link"] }) }) });
+                return base.Json(groups);
             }
             return base.Json(controlmore);
         }

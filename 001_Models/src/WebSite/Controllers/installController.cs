@@ -151,7 +151,7 @@ namespace WebSite.Controllers
             Enum.Add(wkey.wkey, "Position", "人员职位", db);
             Label.Add(wkey.wkey, "app", "应用", db);
             Label.Add(wkey.wkey, "organ", "机构", db);
-            Roles.Add(wkey.wkey, "Manager", "管理员", 0, ",System_Account,System_AccountPwd,System_Organ,System_Enums,", db);
+            Roles.Add(wkey.wkey, "Manager", "管理员", 0, ",System_Account,System_AccountPwd,System_Organs,System_Enums,", db);
             Roles.Add(wkey.wkey, "Member", "普通用户", 0, "", db);
             Roles.Add(wkey.wkey, "Principal", "负责人", 1, "", db);
             Roles.Add(wkey.wkey, "Ordinary", "普通职员", 1, "", db);

@@ -1046,7 +1046,7 @@ namespace WebSite.Controllers
                     var res = long.TryParse(id, out dept) ? client.GetDepartmentUsers(dept) : null;
                     if (res != null && res.success)
                     {
-                        users.AddRange(res.data.Where(a => match(a.name, a.mobile) && !users.Any(u => u.userid == a.userid)));
+                        users.AddRange(res.data.Where(a => match(a.name, a.mobile) && !users.Any(u => u.userid == a.userid)).ToList());
                     }
                 }
                 var organs = PostRequest("organ", "").Split(',').Where(a => a != "NONE").ToArray();

@@ -3,9 +3,12 @@
 // - Welnonex.OpenApi.Wx: the WeChat official account API. A token only for the appId/appSecret in the "wx" section of
 //   the stub directory file (setting WLN_STUB_DIRECTORY), kept in memory; Wx.TemplateSend stands in for the
 //   template-message send endpoint: it accepts messages to the openids listed there and keeps them in Wx.Sent.
+// - WxApiController: that endpoint served over HTTP by this app (POST /cgi-bin/message/template/send?access_token=…,
+//   answered by Wx.TemplateSend); the setting WLN_WX_API points the app's calls at it (e.g. http://127.0.0.1:5000).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -107,6 +110,21 @@ namespace Welnonex.OpenApi
         private static string Answer(int errcode, string errmsg)
         {
             return new JObject { ["errcode"] = errcode, ["errmsg"] = errmsg }.ToString(Formatting.None);
+        }
+    }
+
+    public class WxApiController : Controller
+    {
+        /// <summary>
+        /// 模板消息发送接口（替身）
+        /// </summary>
+        [HttpPost("cgi-bin/message/template/send")]
+        public async System.Threading.Tasks.Task<IActionResult> send(string access_token)
+        {
+            using (var reader = new System.IO.StreamReader(Request.Body))
+            {
+                return Content(Wx.TemplateSend(access_token, await reader.ReadToEndAsync()), "application/json");
+            }
         }
     }
 }

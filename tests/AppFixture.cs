@@ -57,11 +57,11 @@ namespace prirovia.Tests
         /// <summary>
         /// The test's own call: licenses one host for one tenant in wKey's cache.
         /// </summary>
-        public static void Licence(string host, string tenant)
+        public static void Licence(string host, string tenant, string wepay = null)
         {
             var cache = (Dictionary<string, wKey>)typeof(wKey).GetProperty("Cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             var past = Welnonex.XCore.NowUnix + 86400;
-            cache[host] = new wKey { wkey = tenant, domains = host, Domain = host, past = past, CacheTime = past };
+            cache[host] = new wKey { wkey = tenant, domains = host, Domain = host, past = past, CacheTime = past, wepay = wepay };
         }
 
         /// <summary>

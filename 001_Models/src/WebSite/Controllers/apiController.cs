@@ -1033,7 +1033,7 @@ namespace WebSite.Controllers
                                 url = url,
                                 data = keyword,
                             });
-                            var data = Welnonex.XServer.Common.PostResponseString("https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + token_rlt.data, postData);
+                            var data = Welnonex.XServer.Common.PostResponseString(Config.GetConfigs("WLN_WX_API", "https://api.weixin.qq.com") + "/cgi-bin/message/template/send?access_token=" + token_rlt.data, postData);
                             if (!string.IsNullOrEmpty(data))
                             {
                                 dynamic wx_rlt = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(data);

@@ -134,6 +134,7 @@ public class Startup
 				ctx.Context.Response.Headers.Append("Access-Control-Allow-Origin", "*");
 			}
 		});
+		if (Directory.Exists(Welnonex.IO.PathTool.Map("node_modules"))) app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("node_modules")), RequestPath = "/lib" });
 		// 浏览器端外部服务的替身脚本（stubs/js），如钉钉 dd 接口
 		app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("stubs", "js")), RequestPath = "/stubs" });
 		app.UseRouting().UseEndpoints(endpoints =>

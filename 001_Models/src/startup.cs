@@ -123,6 +123,9 @@ public class Startup
                 });
             }
         }
+        // 流程设计页的库：GooFlow 替身（stubs/flow）与 /js/jquery.min.js（npm 的 jquery）
+        if (Directory.Exists(Welnonex.IO.PathTool.Map("stubs/flow"))) app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("stubs/flow")), RequestPath = "/flow" });
+        if (Directory.Exists(Welnonex.IO.PathTool.Map("node_modules/jquery/dist"))) app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("node_modules/jquery/dist")), RequestPath = "/js" });
 
         app.UseMiddleware<Welnonex.Middleware.ErrorHandling>();
         

@@ -469,6 +469,7 @@ namespace Models
                     this.previous_uidlist = "," + StringUtil.Join(previous_uidlist.SplitBy()) + "," + userid + ",";
                 }
             }
+            this.scheme_content = wfruntime.ToSchemeJson(); // 同 NodeVerify，写回会签计数
             return "";
         }
 

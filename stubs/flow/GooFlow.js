@@ -47,7 +47,7 @@
         function draw() {
             $head.find('label').text(data.title);
             $work.find('.GooFlow_item').remove();
-            var svg = '<defs><marker id="' + pid + '_arrow" viewBox="0 0 10 10" refX="10" refY="5" markerWidth="8" markerHeight="8" orient="auto"><path d="M0,0L10,5L0,10z"/></marker></defs>';
+            var svg = '<defs><marker id="' + pid + '_arrow" viewBox="0 0 10 10" refX="10" refY="5" markerWidth="5" markerHeight="5" orient="auto"><path d="M0,0L10,5L0,10z"/></marker></defs>';
             $.each(data.lines, function (id, l) {
                 var a = data.nodes[l.from], b = data.nodes[l.to];
                 if (a && b) {

@@ -6,8 +6,9 @@ Vue.component('ding-contact', {
     data: function () {
         return { visible: false, loading: false, depts: [], users: [], selected: [] }
     },
+    // 已选人员放在自己的 div 中：对话框挂到 body 后，Vue 无法在它之前插入新标签
     template: '<div>' +
-        '<el-tag v-for="u in data" :key="u.value" size="small" style="margin:0 4px 4px 0">{{u.label}}</el-tag>' +
+        '<div><el-tag v-for="u in data" :key="u.value" size="small" style="margin:0 4px 4px 0">{{u.label}}</el-tag></div>' +
         '<el-dialog title="选择人员" :visible.sync="visible" width="640px" append-to-body>' +
         '<div v-loading="loading" style="display:flex;height:320px">' +
         '<el-tree :data="depts" node-key="value" default-expand-all highlight-current :expand-on-click-node="false" v-on:node-click="dept" style="width:260px;overflow:auto"></el-tree>' +

@@ -123,6 +123,9 @@ public class Startup
                 });
             }
         }
+        // 流程设计页的库：GooFlow 替身（stubs/flow）与 /js/jquery.min.js（npm 的 jquery）
+        if (Directory.Exists(Welnonex.IO.PathTool.Map("stubs/flow"))) app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("stubs/flow")), RequestPath = "/flow" });
+        if (Directory.Exists(Welnonex.IO.PathTool.Map("node_modules/jquery/dist"))) app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("node_modules/jquery/dist")), RequestPath = "/js" });
 
         app.UseMiddleware<Welnonex.Middleware.ErrorHandling>();
         
@@ -136,7 +139,7 @@ public class Startup
 		});
 		if (Directory.Exists(Welnonex.IO.PathTool.Map("node_modules"))) app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("node_modules")), RequestPath = "/lib" });
 		// 浏览器端外部服务的替身脚本（stubs/js），如钉钉 dd 接口
-		app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("stubs", "js")), RequestPath = "/stubs" });
+		if (Directory.Exists(Welnonex.IO.PathTool.Map("stubs", "js"))) app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Welnonex.IO.PathTool.Map("stubs", "js")), RequestPath = "/stubs" });
 		app.UseRouting().UseEndpoints(endpoints =>
 		{
 			// Five optional segments let paths up to five levels deep reach the transformer.

@@ -335,6 +335,7 @@ namespace WebSite.Controllers
             {
                 ViewBag.NoHttps = url;
                 url = url.Substring(5);
+                ViewBag.AppUrl = url;
                 return View();
             }
             else if ((appinfo.https == 2 || (appinfo.https == 1 && UrlReferer.StartsWith("https://"))))
@@ -893,7 +894,7 @@ namespace WebSite.Controllers
                 var name = tresult.truename.ToString();
                 string plat = tresult.platform.ToString();
                 string pid = tresult.platformId.ToString();
-                var istimeout = tresult.timeout.ToLower().Equals("true");
+                var istimeout = tresult.timeout.ToString().ToLower().Equals("true");
                 var model = db.Account.Where(a => a.account == uid && a.wkey == wkey.wkey).OrderByDescending(o => o.create).AsEnumerable().FirstOrDefault();
                 if (model == null)
                 {
@@ -911,6 +912,7 @@ namespace WebSite.Controllers
                 db.SaveChanges();
                 Response.Cookies.Delete("session");
                 Response.Cookies.Append("token", Encryptor.AesEncrypt(model.sid + "#" + (now + 7200).ToString(), Utility.SessionEncryptKey));
+                Response.Cookies.Append("ticket", model.GenTicket("prirovia", null, 7200).ToString());
                 var url = string.IsNullOrEmpty(topath) ? "/" : topath + "?platform=" + plat + "&point=" + pid;
                 return Redirect(url);
             }

@@ -67,11 +67,11 @@ namespace WebSite.Controllers
         }
 
         /// <summary>
-        /// 错误提示页
+        /// 错误提示页（消息可含 &lt;br/&gt; 等 HTML）
         /// </summary>
         public IActionResult ErrorMsg(string message)
         {
-            return Content("<html><head><meta charset=\"utf-8\" /><title>" + System.Net.WebUtility.HtmlEncode(errorTitle) + "</title></head><body><h3>" + System.Net.WebUtility.HtmlEncode(errorTitle) + "</h3><p>" + System.Net.WebUtility.HtmlEncode(message) + "</p></body></html>", "text/html; charset=utf-8");
+            return Content("<html><head><meta charset=\"utf-8\" /><title>" + System.Net.WebUtility.HtmlEncode(errorTitle) + "</title></head><body><h3>" + System.Net.WebUtility.HtmlEncode(errorTitle) + "</h3><p>" + message + "</p></body></html>", "text/html; charset=utf-8");
         }
     }
 }

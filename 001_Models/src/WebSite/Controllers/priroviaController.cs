@@ -337,6 +337,7 @@ namespace WebSite.Controllers
             {
                 ViewBag.NoHttps = url;
                 url = url.Substring(5);
+                ViewBag.AppUrl = url;
                 return View();
             }
             else if ((appinfo.https == 2 || (appinfo.https == 1 && UrlReferer.StartsWith("https://"))))
@@ -901,7 +902,7 @@ namespace WebSite.Controllers
                 var name = tresult.truename.ToString();
                 string plat = tresult.platform.ToString();
                 string pid = tresult.platformId.ToString();
-                var istimeout = tresult.timeout.ToLower().Equals("true");
+                var istimeout = tresult.timeout.ToString().ToLower().Equals("true");
                 var model = db.Account.Where(a => a.account == uid && a.wkey == wkey.wkey).OrderByDescending(o => o.create).AsEnumerable().FirstOrDefault();
                 if (model == null)
                 {
@@ -919,6 +920,7 @@ namespace WebSite.Controllers
                 db.SaveChanges();
                 Response.Cookies.Delete("session");
                 Response.Cookies.Append("token", Encryptor.AesEncrypt(model.sid + "#" + (now + 7200).ToString(), Utility.SessionEncryptKey));
+                Response.Cookies.Append("ticket", model.GenTicket("prirovia", null, 7200).ToString());
                 var url = string.IsNullOrEmpty(topath) ? "/" : topath + "?platform=" + plat + "&point=" + pid;
                 return Redirect(url);
             }

@@ -82,7 +82,8 @@ namespace prirovia.Tests
             {
                 name = "应用七", host = "a7.example", sort = 2,
                 enums = new[] { new { key = "a7-1", label = "甲", description = "d1" }, new { key = "a7-2", label = "乙", description = "d2" } },
-                menus = new[] { new { code = "m1", name = "菜单", link = "/", sort = 1 }, new { code = "m2", name = "", link = "/list", sort = 2 } },
+                menus = new[] { new { code = "m1", name = "菜单", link = "/", parent = "", authority = "A7_View", sort = 1 }, new { code = "m2", name = "", link = "/list", parent = "", authority = "", sort = 2 },
+                    new { code = "m1a", name = "子一", link = "/a", parent = "m1", authority = "", sort = 3 }, new { code = "m2a", name = "子二", link = "/b", parent = "m2", authority = "A7_View", sort = 4 } },
                 authoritys = new[] { new { type = 2, code = "A7_View", name = "查看" }, new { type = 1, code = "", name = "skip" } },
             };
             for (var i = 0; i < 2; i++)
@@ -96,9 +97,14 @@ namespace prirovia.Tests
             {
                 var a = db.App.Single(o => o.wkey == "t7api0003" && o.app == "a7");
                 Assert.Equal(new object[] { "应用七", "a7.example", 2 }, new object[] { a.name, a.host, a.sort });
-                Assert.Equal(new[] { "m1:菜单:", "m2:xApp菜单:/list" }, db.AppMenu.Where(o => o.wkey == "t7api0003").OrderBy(o => o.sort).Select(o => o.code + ":" + o.name + ":" + o.link).ToArray());
+                Assert.Equal(new[] { "m1:菜单:", "m2:xApp菜单:/list", "m1a:子一:/a", "m2a:子二:/b" }, db.AppMenu.Where(o => o.wkey == "t7api0003").OrderBy(o => o.sort).Select(o => o.code + ":" + o.name + ":" + o.link).ToArray());
                 Assert.Equal("A7_View:查看:2", db.Authority.Where(o => o.wkey == "t7api0003" && o.app == "a7").Select(o => o.code + ":" + o.name + ":" + o.type).Single());
+                db.Roles.Single(o => o.wkey == "t7api0003" && o.code == "Manager").permission += "A7_View,";
+                db.SaveChanges();
             }
+            await AppFixture.Post(client, "/login?do=login", new { account = "13800000007", password = AppFixture.Pwd("pass") });
+            var menu = JArray.Parse(await client.GetStringAsync("/menu")).Single(g => (string)g["title"] == "应用七");
+            Assert.Equal(new[] { "菜单:/app/a7:子一:/app/a7/a", "xApp菜单:/app/a7/list:子二:/app/a7/b" }, menu["items"].Select(i => i["name"] + ":" + i["action"] + ":" + string.Join(",", i["sublist"].Select(s => s["name"] + ":" + s["action"]))).ToArray());
             var e = await api("/api/getenum", new[] { "key", "a7-2" });
             Assert.Equal(new[] { "a7", "乙", "d2", "2" }, new[] { (string)e["data"]["app"], (string)e["data"]["label"], (string)e["data"]["description"], (string)e["data"]["sort"] });
             Assert.Equal("key is not found", Msg(await api("/api/getenum", new[] { "key", "nokey" })));

@@ -237,7 +237,7 @@ namespace WebSite.Controllers
                                 icon = string.IsNullOrEmpty(entity.icon) ? "" : entity.icon,
                                 link = string.IsNullOrEmpty(entity.link) || entity.link == "/" ? "" : entity.link,
                                 appto = string.IsNullOrEmpty(entity.appto) ? "" : entity.appto,
-                                parent = string.IsNullOrEmpty(entity.parent) ? "" : entity.parent,
+                                parent = string.IsNullOrEmpty(entity.parent) ? null : entity.parent,
                                 authority = string.IsNullOrEmpty(entity.authority) ? "" : entity.authority,
                                 sort = entity.sort,
                             });

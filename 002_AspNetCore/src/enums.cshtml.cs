@@ -74,7 +74,7 @@ using Newtonsoft.Json;
             WriteLiteral(@" style=""width:60px""></el-input>&nbsp;<span class=""tips"">数值越小越靠前</span>
                     </el-form-item>
                     <el-form-item label=""状态"">
-                        <el-switch on-text=""启用"" off-text=""停用"" on-value=""1"" off-value=""0"" v-model=""form.state""></el-switch>
+                        <el-switch on-text=""启用"" off-text=""停用"" active-value=""1"" inactive-value=""0"" v-model=""form.state""></el-switch>
                     </el-form-item>
                     <el-form-item>
                         <el-button size=""small"" icon=""el-icon-check"" type=""primary"" v-on:click=""onSubmit"">提交</el-button>

@@ -87,6 +87,21 @@ namespace prirovia.Tests
             Assert.Equal("要删除的流程无效，请重新选择", (string)(await AppFixture.Post(client, "/flow/scheme?do=del", new { id = leave }))["message"]);
             var all = JObject.Parse(await client.GetStringAsync("/flow/scheme?do=pager&page=1&size=10"));
             Assert.Equal(new[] { "报销流程" }, all["rows"].Select(r => (string)r["title"]).ToArray());
+            // Schemes without a code: the edit link (JS 'design?id=' + row.id + '&code=' + row.code) opens and saves the same scheme.
+            var first = await Save(client, Flow("无标识一", null, Start, ("node", "u1", "3", "all"), End));
+            var second = await Save(client, Flow("无标识二", null, Start, ("node", "u1", "3", "all"), End));
+            foreach (var scheme in new[] { first, second, first })
+            {
+                var row = JObject.Parse(await client.GetStringAsync("/flow/scheme?do=pager&page=1&size=10"))["rows"].Single(r => (string)r["id"] == scheme);
+                var code = row["code"].Type == JTokenType.Null ? "null" : (string)row["code"];
+                var loaded = JObject.Parse(await client.GetStringAsync("/flow/design?do=get&id=" + scheme + "&code=" + code));
+                Assert.Equal(scheme, (string)loaded["id"]);
+                var flow = JObject.Parse((string)loaded["content"]);
+                flow["id"] = scheme;
+                if (code != "") flow["code"] = code;
+                Assert.Equal(scheme, await Save(client, flow));
+            }
+            Assert.Equal(0, new MyContext().FlowScheme.Count(a => a.wkey == "t8flow001" && a.code == "null"));
         }
 
         [Fact]
@@ -168,6 +183,20 @@ namespace prirovia.Tests
             Assert.Equal(new[] { "f_node_1>:-1,0,0,u1", "f_node_1>f_node_2:0,0,1,u2", "f_node_2>f_node_2:0,0,1,u3", "f_node_2>f_node_3:0,0,1,u4", "f_node_3>f_node_4:0,1,3,boss" }, Rows(id));
             Assert.Equal("您并非此流程当前执行人，无权操作", Act(id, f => f.NodeVerify("u5", "", "")));
             Assert.Equal("操作失败，禁止撤销已处理完成的记录", Act(id, f => f.NodeCancel("boss")));
+            // start > u1 > fork > (a1 | countersign b1,b2) > join > u6 > end: the fork's handlers each approve, then past the join.
+            var forked = Flow("分支", "fork", Start, ("node", "u1", "3", "all"), ("fork", null, null, null), ("node", "a1", "3", "all"), ("node", "b1,b2", "3", "one"), ("join", null, null, null), ("node", "u6", "3", "all"), End);
+            forked["lines"]["f_line_4"]["from"] = "f_node_2";
+            forked["lines"]["f_line_8"] = JObject.FromObject(new { type = "sl", from = "f_node_3", to = "f_node_5", name = "", dash = false });
+            id = Create(await Save(client, forked), "t8flow003", "boss");
+            Act(id, f => f.NodeVerify("u1", "", ""));
+            Assert.Equal(("f_node_2", "a1,b1,b2"), (Get(id).activity_id, Get(id).activity_uidlist));
+            Act(id, f => f.NodeVerify("a1", "", ""));
+            Act(id, f => f.NodeVerify("b1", "", ""));
+            Assert.Equal(("f_node_2", "b2"), (Get(id).activity_id, Get(id).activity_uidlist));
+            Assert.Equal("", Act(id, f => f.NodeVerify("b2", "", "")));
+            Assert.Equal(("f_node_6", "u6", 0), (Get(id).activity_id, Get(id).activity_uidlist, Get(id).finish));
+            Assert.Equal("", Act(id, f => f.NodeVerify("u6", "", "")));
+            Assert.Equal(("f_node_7", 2, ",u1,a1,b1,b2,u6,"), (Get(id).activity_id, Get(id).finish, Get(id).previous_uidlist));
         }
 
         [Fact]

@@ -249,7 +249,6 @@ namespace AspNetCore
                     if (t.appoint.select.length > 0) {
                         t.node.staff = t.appoint.select.map(i => i.value).join();
                         t.node.names = t.appoint.select.map(i => i.label).join();
-                        t.node.confluence = t.appoint.confluence;
                     } else {
                         return Vue.prototype.$alert('所选节点未指定处理人员，请指定')
                     }

@@ -41,7 +41,7 @@ namespace WebSite.Controllers
                             {
                                 id = item.id,
                                 type = item.type,
-                                code = item.code,
+                                code = item.code ?? "",
                                 title = item.title,
                                 update = item.update.FormatUnix("yyyy-MM-dd HH:mm:ss"),
                             });

@@ -41,6 +41,11 @@ namespace Welnonex.Flow
             // 尚未流转的实例从开始节点算起
             currentNodeId = string.IsNullOrEmpty(instance.activity_id) ? Nodes.First(a => a.Value.type.Contains("start")).Key : instance.activity_id;
             currentNode = Nodes[currentNodeId];
+            // 分支节点的处理人是各分支节点的处理人(同 FlowInstance.GetNextMakers),按会签计票
+            if (currentNode.type == FlowNode.FORK)
+            {
+                currentNode.staff = string.Join(",", FromNodeLines[currentNodeId].Select(a => Nodes[a.to].staff));
+            }
             nextNodeId = GetNextNodeId(currentNodeId);
             if (nextNodeId != "-1")
             {
@@ -51,7 +56,7 @@ namespace Welnonex.Flow
         }
 
         /// <summary>
-        /// 节点第一条流出连线所到的节点。实例不带表单数据,所以不按连线条件(Compares)选择
+        /// 节点第一条流出连线所到的节点;分支节点则为其分支之后合并节点的下一节点。实例不带表单数据,所以不按连线条件(Compares)选择
         /// </summary>
         private string GetNextNodeId(string nodeId)
         {
@@ -60,7 +65,7 @@ namespace Welnonex.Flow
                 var line = lines.FirstOrDefault(a => Nodes.ContainsKey(a.to));
                 if (line != null)
                 {
-                    return line.to;
+                    return Nodes[nodeId].type == FlowNode.FORK ? GetNextNodeId(GetNextNodeId(line.to)) : line.to;
                 }
             }
             return "-1";

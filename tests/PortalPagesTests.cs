@@ -201,6 +201,8 @@ namespace prirovia.Tests
             Assert.Contains("授权验证失败，请检查平台Api Token是否一致", await other.GetStringAsync("/transfer/admin/0123456789abcdef/prirovia/profile"));
             Assert.Contains("当前处于停用状态", await other.GetStringAsync("/transfer/stopped/" + code("stopped", "")));
             Assert.Contains("未获得本系统授权", await other.GetStringAsync("/transfer/nobody/" + code("nobody", "")));
+            Assert.Contains("缺少“uid”参数", await other.GetStringAsync("/transfer"));
+            Assert.Contains("缺少“code”参数", await other.GetStringAsync("/transfer/admin"));
             Assert.Equal(HttpStatusCode.Redirect, (await other.GetAsync("/prirovia/profile")).StatusCode);
         }
 
@@ -221,6 +223,7 @@ namespace prirovia.Tests
                 Environment.SetEnvironmentVariable("WLN_PORT", null);
                 var port = new Uri(server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First().Replace("[::]", "localhost")).Port;
                 var client = app.Client("console.h6.test", t);
+                Assert.Contains("缺少“app”参数", await client.GetStringAsync("/console"));
                 Assert.Contains("ConsoleUrl参数未配置", await client.GetStringAsync("/console/app/crm?xsession=console-key-admin"));
                 Models.Setting.Set(t, "ConsoleUrl", "http://127.0.0.1:" + port + "/stubs/console", "");
                 Assert.Contains("授权无效，请通过控制台菜单访问当前页面", await client.GetStringAsync("/console/app/crm?xsession=unknown"));

@@ -31,7 +31,7 @@ namespace prirovia.Tests
             var finish = await client.GetAsync("/install/finish");
             Assert.Equal(HttpStatusCode.Redirect, finish.StatusCode);
             Assert.Equal("/login", finish.Headers.Location.ToString());
-            Assert.NotEmpty(Models.Setting.Get("t00000002", "InstallTime", new Models.MyContext()));
+            Assert.NotEmpty(Models.Setting.Get("t00000002", "InstallTime", null, new Models.MyContext()));
             var again = await AppFixture.Post(client, "/install/setup", new { organ_name = "单位", super_username = "x", super_password = AppFixture.Pwd("x") });
             Assert.Equal("系统已初始化完成，请勿重复执行", (string)again["message"]);
         }

@@ -23,7 +23,7 @@ public class Program
             var mustCheck = Welnonex.DbConnectInfo.WLN_CONNSTR.IsNullOrEmpty();
 
             WebAssets = Welnonex.IO.PathTool.Map("assets");
-            // Microservice nodes skip creating the assets folder and migrating the schema.
+            // Microservice nodes skip creating the assets and upload folders and migrating the schema.
             if (!Utility.MicroservicesNode)
             {
                 //创建资源目录
@@ -31,6 +31,7 @@ public class Program
                 {
                     Directory.CreateDirectory(WebAssets);
                 }
+                Directory.CreateDirectory(Welnonex.IO.PathTool.Map("/upload"));
                 try
                 {
 					using (var db = new Models.MyContext())

@@ -112,8 +112,7 @@ public class Startup
 	{
 		//设置静态资源模块优先级，确保上传目录下的文件（如test.txt）优先于action=txt
 		{
-			// Registered only if the folder exists at start-up; one created later is not served
-			// until restart.
+			// Registered only if the folder exists at start-up (Program.Main creates it).
 			if (Directory.Exists(Welnonex.IO.PathTool.Map("/upload")))
 			{
                 app.UseStaticFiles(new StaticFileOptions

@@ -114,7 +114,7 @@ namespace AspNetCore
             else
             {
                 WriteLiteral("\r\n    if (location.protocol == \'https:\' || location.protocol == \'https\') {\r\n        Vue.prototype.$confirm(\'当前应用不支持HTTPS访问，如需继续操作请在新窗口中访问!!\', \'风险提示\', {\r\n            confirmButtonText: \'继续访问\',\r\n            cancelButtonText: \'放弃\',\r\n            type: \'warning\'\r\n        }).then(() => {\r\n            window.open(\'");
-                Write(Html.Raw(ScriptStringValue((object)ViewBag.NoHttps)));
+                Write(Html.Raw(ScriptStringValue((object)(ViewBag.NoHttps == "back" ? ViewBag.BackUrl : ViewBag.NoHttps))));
                 WriteLiteral("\');\r\n        }).catch(() => {\r\n            Vue.prototype.$message({ type: \'info\', message: \'操作已取消，即将返回到上一个页面\' });\r\n            history.back();\r\n        });\r\n    } else {\r\n        document.write(\'<iframe");
                 BeginWriteAttribute("src", " src=\"", 792, "\"", 823, 1);
                 WriteAttributeValue("", 798, Html.Raw(ScriptAttributeValue((object)ViewBag.AppUrl)), 798, 25, false);

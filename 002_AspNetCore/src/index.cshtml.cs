@@ -25,6 +25,9 @@ namespace AspNetCore
     #line default
     #line hidden
             DefineSection("head", async() => {
+                WriteLiteral("\r\n<script type=\"text/javascript\">\r\n        if ('");
+                Write(ViewBag.ToHttps);
+                WriteLiteral("' == 'true' && location.protocol == 'http:') location.href = 'https:' + location.href.substring(5);\r\n</script>");
                 WriteLiteral("\r\n<style type=\"text/css\">\r\n        #app {top:0;left:0;right:0;bottom:0;position:absolute;}\r\n        #left {user-select:none;top:0;left:0;width:168px;bottom:0;position:absolute;background:#1f2126;overflow:hidden;}\r\n        #left .logo {width:168px;height:60px;min-height:60px;line-height:60px;overflow:hidden;font-size:0px;text-align:center;background:#25282d url(\'/oem/logo-bar.png\') center center no-repeat;background-size:90%;cursor:pointer}\r\n        #center {top:0px;left:168px;right:0;bottom:0;position:absolute;background:#f9f9f9;}\r\n        .icon {width:17px;height:16px;vertical-align:-3px;fill:currentColor;overflow:hidden;}\r\n        .menu {height:100%;overflow-y:auto;overflow-x:hidden;}\r\n        .menu::after {content:\' \';height:70px;display:block;}\r\n        .menu::-webkit-scrollbar {width:3px;}\r\n        .menu::-webkit-scrollbar-track {background-color:#F5F5F5;}\r\n        .menu::-webkit-scrollbar-thumb {background-color:#ff4949;}\r\n        .menu-title {font-size:12px;color:#585858;padding:12px 10px 0 10px;font-w");
                 WriteLiteral(@"eight:400;}
         .menu-item {display:block;margin:4px 0px;padding:2px 0px 2px 18px;font-weight:100;color:#9ba3af;cursor:pointer;}
@@ -106,7 +109,7 @@ namespace AspNetCore
             <div class=""usertab"">
                 <span class=""ucenter"">
                     <span class=""ucenter-name"" @click=""openTab('', 'logout')""><img class=""icon"" src=""/svg/logout.svg"" /> <font>注销</font></span>
-                    <span class=""ucenter-name"" @click=""openTab('个人档案', 'xcenter/profile')""><img class=""icon"" src=""/svg/ucenter.svg"" /> <font>");
+                    <span class=""ucenter-name"" @click=""openTab('个人档案', '/prirovia/profile')""><img class=""icon"" src=""/svg/ucenter.svg"" /> <font>");
 #nullable restore
 #line 53 "E:\prirovia\prirovia\xcenter\index.cshtml"
                                                                                  Write(ViewBag.ShowName);
@@ -237,6 +240,9 @@ namespace AspNetCore
         }
     </script>
 ");
+                WriteLiteral("    <script type=\"text/javascript\">\r\n        if ('");
+                Write(ViewBag.ShowIDMark);
+                WriteLiteral("' == 'true') get('/idmark').then(res => res.success && $('<div>').css({ position: 'fixed', top: 0, right: 0, bottom: 0, left: 0, zIndex: 9999, pointerEvents: 'none', background: 'url(' + res.message + ')' }).appendTo('body'));\r\n    </script>\r\n");
             }
             );
             WriteLiteral("\r\n");

@@ -24,6 +24,11 @@ namespace AspNetCore
 #line default
 #line hidden
             DefineSection("head", async() => {
+                WriteLiteral("\r\n    <script type=\"text/javascript\">\r\n        if ('");
+                Write(ViewBag.IsInstall);
+                WriteLiteral("' == 'true') location.href = '/install';\r\n        else if ('");
+                Write(ViewBag.ToHttps);
+                WriteLiteral("' == 'true' && location.protocol == 'http:') location.href = 'https:' + location.href.substring(5);\r\n    </script>");
                 WriteLiteral(@"
     <style type=""text/css"">
         * {margin:0px;padding:0px;user-select:none;}
@@ -95,7 +100,15 @@ WriteAttributeValue("", 2063, ViewBag.Assets, 2063, 15, false);
                         <label>密　码：</label><input v-model=""password"" type=""password"" ");
                 WriteLiteral(@"@keydown=""toSubmit($event)"" />
                     </div>
-                    <div>
+");
+                if (ViewBag.VerifyCode == "true")
+                {
+                    WriteLiteral(@"                    <div>
+                        <label>验证码：</label><input v-model=""verifycode"" type=""text"" style=""width:112px;"" @keydown=""toSubmit($event)"" /><img src=""/login?do=verifycode"" v-on:click=""$event.target.src = '/login?do=verifycode&t=' + Date.now()"" title=""看不清？点击换一张"" style=""width:100px;height:38px;margin-left:10px;vertical-align:middle;cursor:pointer;"" />
+                    </div>
+");
+                }
+                WriteLiteral(@"                    <div>
                         <button class=""submit"" ");
                 WriteLiteral(@"@click=""toLogin()"">登录</button>
                     </div>
@@ -137,7 +150,8 @@ WriteAttributeValue("", 2063, ViewBag.Assets, 2063, 15, false);
                 timer: '',
                 qrcode: '',
                 username: localStorage.username || '',
-                password: ''
+                password: '',
+                verifycode: ''
             },
             computed: {
                 qrtext() {
@@ -173,7 +187,7 @@ WriteAttributeValue("", 2063, ViewBag.Assets, 2063, 15, false);
                 },
                 toLogin: function () {
                     let pwd = hex_md5(hex_md5(hex_md5(this.password).toUpperCase()).toUpperCase()).toUpperCase()
-                    post(location.pathname, { ""account"": this.username, ""password"": pwd }).then(res => {
+                    post(location.pathname, { ""account"": this.username, ""password"": pwd, ""verifycode"": this.verifycode }).then(res => {
                         if (res.success) {
                             localStorage.setItem(""username"", this.username);
                             this.enter()

@@ -18,6 +18,7 @@ namespace WebSite.Controllers
             else if (db.Account.Where(a => a.wkey == wkey.wkey).Count() > 0)
             {
                 Setting.Set(wkey.wkey, "InstallTime", DateTools.Format("yyyy-MM-dd HH:mm:ss"), "系统初始化安装时间", db);
+                db.SaveChanges();
                 return Redirect("/login");
             }
             else

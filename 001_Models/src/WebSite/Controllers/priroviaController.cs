@@ -147,11 +147,11 @@ namespace WebSite.Controllers
                     ac.sessiontos = "";
                     ac.sessionkey = Welnonex.Encryptor.SM4EncryptECBToHex(ac.sid + Welnonex.DateTools.Format("yyyy-MM-dd HH:mm:ss"), key, true).ToLower();
                     mc.Update(ac);
+                    Models.Logs.Add(wkey.wkey, ac.sid, "account", "login", ac.sid, "用户【" + ac.account + "】扫码登录！", ClientIP, mc);
                     mc.SaveChanges();
                     Response.Cookies.Delete("session");
                     Response.Cookies.Append("token", Encryptor.AesEncrypt(ac.sid + "#" + (now + 7200).ToString(), Utility.SessionEncryptKey));
                     Response.Cookies.Append("ticket", ac.GenTicket("prirovia", null, 14400).ToString());
-                    Models.Logs.Add(wkey.wkey, ac.sid, "account", "login", ac.sid, "用户【" + ac + "】扫码登录！", ClientIP, mc);
                     Welnonex.Caching.Cache.Set(wkey.wkey + "_permission_" + ac.sid, "", 24 * 3600);
                     return Json(new { success = true });
                 }
@@ -814,7 +814,7 @@ namespace WebSite.Controllers
         }
 
         [NoLogin]
-        [Microsoft.AspNetCore.Mvc.Route("transfer/{uid}/{code}")]
+        [Microsoft.AspNetCore.Mvc.Route("transfer/{uid?}/{code?}")]
         [Microsoft.AspNetCore.Mvc.Route("transfer/{uid}/{code}/{path0}")]
         [Microsoft.AspNetCore.Mvc.Route("transfer/{uid}/{code}/{path0}/{path1}")]
         [Microsoft.AspNetCore.Mvc.Route("transfer/{uid}/{code}/{path0}/{path1}/{path2}")]
@@ -867,7 +867,7 @@ namespace WebSite.Controllers
         /// 控制台转跳
         /// </summary>
         [NoLogin]
-        [Microsoft.AspNetCore.Mvc.Route("console/{app}")]
+        [Microsoft.AspNetCore.Mvc.Route("console/{app?}")]
         [Microsoft.AspNetCore.Mvc.Route("console/{app}/{path0}")]
         [Microsoft.AspNetCore.Mvc.Route("console/{app}/{path0}/{path1}")]
         [Microsoft.AspNetCore.Mvc.Route("console/{app}/{path0}/{path1}/{path2}")]

@@ -166,7 +166,10 @@ namespace prirovia.Tests
             var id = Create(scheme, "t8flow003", "boss");
             var fi = Get(id);
             Assert.Equal(("f_node_0", "f_node_1", "u1", 0), (fi.previous_id, fi.activity_id, fi.activity_uidlist, fi.finish));
-            Assert.Equal("", Act(id, f => f.NodeVerify("u1", "同意", "甲")));
+            // The notice callback gets this instance's id.
+            string noticed = null;
+            Assert.Equal("", Act(id, f => f.NodeVerify("u1", "同意", "甲", n => noticed = n)));
+            Assert.Equal(id, noticed);
             Assert.Equal(("f_node_2", "u2,u3"), (Get(id).activity_id, Get(id).activity_uidlist));
             // Only the first waiting handler may act.
             Assert.Equal("您并非此流程当前执行人，无权操作", Act(id, f => f.NodeVerify("u3", "", "")));
@@ -239,6 +242,22 @@ namespace prirovia.Tests
             Act(id, f => f.NodeVerify("u1", "", ""));
             Assert.Equal("", Act(id, f => f.NodeReject("u2", "", "")));
             Assert.Equal((3, "审批被拒"), (Get(id).finish, Get(id).GetStatus()));
+            // A countersign node with reject 0 right after the start: a refusal sends it back for review (1), as a single handler's does.
+            id = Create(await Save(client, Flow("会签退回", "sign", Start, ("node", "u1,u2", "0", "all"), End)), "t8flow004", "boss");
+            Assert.Equal("", Act(id, f => f.NodeReject("u1", "", "")));
+            Assert.Equal((1, "驳回复审"), (Get(id).finish, Get(id).GetStatus()));
+        }
+
+        [Fact]
+        public void LineConditionsCompareTextAndNumbers()
+        {
+            // "!=" and "=" compare the text (a text field too), ">" the numbers; every condition must hold.
+            var line = new Welnonex.Flow.FlowLine { Compares = new() { new() { Operation = "!=", FieldName = "days", Value = "3" }, new() { Operation = "=", FieldName = "type", Value = "年假" }, new() { Operation = ">", FieldName = "days", Value = "2" } } };
+            Assert.True(line.Compare(JObject.FromObject(new { days = 5, type = "年假" })));
+            Assert.False(line.Compare(JObject.FromObject(new { days = 3, type = "年假" })));
+            Assert.False(line.Compare(JObject.FromObject(new { days = 5, type = "病假" })));
+            // A line as the designer saves it, with no conditions, passes.
+            Assert.True(new Welnonex.Flow.FlowLine().Compare(new JObject()));
         }
     }
 }

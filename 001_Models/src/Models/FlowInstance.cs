@@ -323,7 +323,7 @@ namespace Models
                 if (confluence == "-1")
                 {
                     // 设置驳回，并且将当前节点设置未已完成
-                    this.finish = wfruntime.currentNode.reject == "1" ? 4 : 3;
+                    this.finish = wfruntime.currentNode.reject == "1" ? 4 : wfruntime.currentNode.reject == "3" ? 3 : 1;
                     if (string.IsNullOrEmpty(nextNode))
                     {
                         // previous_uidlist is rebuilt with a comma at each end, so a lookup for

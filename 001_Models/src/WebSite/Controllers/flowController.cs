@@ -20,7 +20,7 @@ namespace WebSite.Controllers
             {
                 if (method == "pager")
                 {
-                    Models.MyContext db = new Models.MyContext();
+                    using Models.MyContext db = new Models.MyContext();
                     Pager<object> res = new Pager<object>()
                     {
                         page = PostRequestInt("page"),
@@ -55,7 +55,7 @@ namespace WebSite.Controllers
                 }
                 else if (method == "del")
                 {
-                    Models.MyContext db = new Models.MyContext();
+                    using Models.MyContext db = new Models.MyContext();
                     var id = PostRequest("id", "");
                     var flow = db.FlowScheme.Where(a => a.id == id && a.wkey == wkey.wkey).FirstOrDefault();
                     if (flow == null)
@@ -82,7 +82,7 @@ namespace WebSite.Controllers
             {
                 if (method == "save")
                 {
-                    Models.MyContext db = new Models.MyContext();
+                    using Models.MyContext db = new Models.MyContext();
                     var json = GetPostString();
                     if (string.IsNullOrEmpty(json))
                     {
@@ -149,7 +149,7 @@ namespace WebSite.Controllers
                 }
                 else if (method == "get")
                 {
-                    Models.MyContext db = new Models.MyContext();
+                    using Models.MyContext db = new Models.MyContext();
                     var id = PostRequest("id", "");
                     var code = PostRequest("code", "");
                     if (string.IsNullOrEmpty(id) && string.IsNullOrEmpty(code))

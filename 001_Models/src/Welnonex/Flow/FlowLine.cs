@@ -44,16 +44,17 @@ namespace Welnonex.Flow
         /// <returns></returns>
         public bool Compare(JObject frmDataJson)
         {
-            // Every condition must hold for the line to pass. An empty Compares list lets the line
-            // pass.
+            // Every condition must hold for the line to pass. An empty or missing Compares list (the
+            // designer saves lines without one) lets the line pass.
             bool bl = true;
-            foreach (DataCompare dataCompare in Compares)
+            foreach (DataCompare dataCompare in Compares ?? new List<DataCompare>())
             {
-                // Both the condition value and the form field must parse as decimal for every
-                // operation, "=" included, or decimal.Parse throws. A field missing from the form
-                // data also throws.
-                decimal left = decimal.Parse(dataCompare.Value);
-                decimal right = decimal.Parse(frmDataJson.GetValue(dataCompare.FieldName).ToString());
+                // For ">", "<", ">=" and "<=" both the condition value and the form field must parse
+                // as decimal, or decimal.Parse throws; "=" and "!=" parse nothing, so text fields
+                // compare too. A field missing from the form data also throws.
+                bool text = dataCompare.Operation == DataCompare.Equal || dataCompare.Operation == DataCompare.NotEqual;
+                decimal left = text ? 0 : decimal.Parse(dataCompare.Value);
+                decimal right = text ? 0 : decimal.Parse(frmDataJson.GetValue(dataCompare.FieldName).ToString());
                 switch (dataCompare.Operation)
                 {
                     // "=" and "!=" compare the text, so "5" and "5.0" are not equal.

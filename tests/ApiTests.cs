@@ -65,6 +65,7 @@ namespace prirovia.Tests
             async Task<string> Get(string url) => Msg(JObject.Parse(await client.GetStringAsync(url)));
             Assert.Equal("应用标识无效，请确认eApp参数配置是否正确", await Get(Signed("/api/check", "tkt7api0001", "app", "")));
             Assert.Equal("request is expired", await Get(Signed("/api/check", "tkt7api0001", "app", "a7", "timespan", (Welnonex.DateTools.GetUnix() - 3700).ToString())));
+            Assert.Equal("request is expired", await Get("/api/check?app=a7&sig=" + Md5("a7tkt7api0001")));
             Assert.Equal("api token error", await Get(Signed("/api/check", "wrong", "app", "a7")));
             Assert.Equal("uninstall", await Get(Signed("/api/check", "tkt7api0001", "app", "a7")));
             Assert.Equal("uninstall", await Get(Signed("/app/check", "appkey:tkt7api0001", "app", "a7", "x", "1")));
@@ -192,6 +193,7 @@ namespace prirovia.Tests
             Assert.Equal("key is missing", Msg(await api("/api/setting", new string[0])));
             Assert.Equal("v1", (string)(await api("/app/setting", new[] { "key", "K7", "value", "v1" }))["data"]);
             Assert.Equal("v1", (string)(await api("/api/setting", new[] { "key", "K7", "value", "v2" }))["data"]);
+            Assert.Equal("key is not allowed", Msg(await api("/api/setting", new[] { "key", "Token" })));
             Assert.True((bool)(await api("/api/setting", new[] { "key", "WxPayId", "value", "1900000002" }))["success"]);
             var refused = await api("/api/setting", new[] { "key", "AliPayFor", "value", "2088000000" });
             Assert.Equal(new object[] { false, "商户号白名单验证失败，请检查（AliPayFor）参数配置是否正确!" }, new object[] { (bool)refused["success"], Msg(refused) });

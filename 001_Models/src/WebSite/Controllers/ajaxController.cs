@@ -40,12 +40,13 @@ namespace WebSite.Controllers
                     users = JoinUserChildren(db, "1");
                 }
                 list = JoinDeptChildren(db, allorgans, "1", depIdArr);
-                // With method "tree", the departments are wrapped under a single root node.
+                // With method "tree", the departments and then the root staff are wrapped under a
+                // single root node.
                 // Otherwise the root node goes first in a flat list, with the root staff as its
                 // children.
                 if (method == "tree")
                 {
-                    list = new List<object>() { new { value = "1", label = Models.Setting.Get(wkey.wkey, "OrganName", "组织架构", db), children = list } };
+                    list = new List<object>() { new { value = "1", label = Models.Setting.Get(wkey.wkey, "OrganName", "组织架构", db), children = list.Concat(users).ToList() } };
                 }
                 else
                 {
@@ -134,9 +135,8 @@ namespace WebSite.Controllers
             }
             else
             {
-                // This is a substring match on department. An account whose department text
-                // contains the id anywhere is included. For example, id "1" also matches "12".
-                urser = urser.Where(o => o.department.Contains(depId));
+                // department holds comma-separated ids; the whole id is matched.
+                urser = urser.Where(o => ("," + o.department + ",").Contains("," + depId + ","));
             }
             var query = urser.ToList();
             if (query!=null&&query.Count>0)
@@ -164,7 +164,7 @@ namespace WebSite.Controllers
             }
             else
             {
-                urser = urser.Where(o => o.department.Contains(depId));
+                urser = urser.Where(o => ("," + o.department + ",").Contains("," + depId + ","));
             }
             var accounts = urser.ToList();
             if (accounts.Count > 0)

@@ -152,7 +152,7 @@ namespace WebSite.Controllers
                             Dictionary.Add(p.code, p.name);
                         }
                     }
-                    if (Dictionary.Count == 1)
+                    if (Dictionary.Count == 1 && Dictionary.First().Key.StartsWith(parent))
                     {
                         return Json(new { success = true, message = "success", id = Dictionary.First().Key, name = Dictionary.First().Value });
                     }

@@ -32,7 +32,7 @@ namespace WebSite.Controllers
             else if (string.IsNullOrEmpty(wkey.Content))
             {
                 var timespan = Request.Query.ContainsKey("timespan") ? Request.Query["timespan"].ToString() : "";
-                if (!string.IsNullOrEmpty(timespan) && Welnonex.Convert.ToLong(timespan) < Welnonex.DateTools.GetUnix() - 3600)
+                if (Welnonex.Convert.ToLong(timespan) < Welnonex.DateTools.GetUnix() - 3600)
                 {
                     _rlt.message = "request is expired";
                     var result = new Microsoft.AspNetCore.Mvc.ContentResult();
@@ -182,6 +182,7 @@ namespace WebSite.Controllers
                 app.name = name;
                 app.host = host;
                 app.sort = sort < 0 ? 0 : sort;
+                app.https = PostRequestInt("https");
                 db.Update(app);
             }
             //清空菜单和权限重新录入
@@ -555,6 +556,10 @@ namespace WebSite.Controllers
                     _rlt.success = true;
                     _rlt.message = "";
                     _rlt.data = value;
+                }
+                else if (data.key.Equals("Token", StringComparison.OrdinalIgnoreCase))
+                {
+                    _rlt.message = "key is not allowed";
                 }
                 else
                 {

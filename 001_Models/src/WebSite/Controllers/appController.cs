@@ -37,7 +37,7 @@ namespace WebSite.Controllers
             else if (string.IsNullOrEmpty(wkey.Content))
             {
                 var timespan = Request.Query.ContainsKey("timespan") ? Request.Query["timespan"].ToString() : "";
-                if (!string.IsNullOrEmpty(timespan) && Welnonex.Convert.ToLong(timespan) < DateTools.GetUnix() - 3600)
+                if (Welnonex.Convert.ToLong(timespan) < DateTools.GetUnix() - 3600)
                 {
                     Result.message = "request is expired";
                     ContentResult rlt = new ContentResult() { Content = Welnonex.Serialization.Json.ToString(Result) };
@@ -151,6 +151,7 @@ namespace WebSite.Controllers
                 app.name = name;
                 app.host = host;
                 app.sort = sort < 0 ? 0 : sort;
+                app.https = PostRequestInt("https");
                 Database.Update(app);
             }
             Database.AppMenu.RemoveRange(Database.AppMenu.Where(a => a.wkey == wkey.wkey && a.app == iapp).ToArray());
@@ -232,7 +233,7 @@ namespace WebSite.Controllers
                 Result.success = true;
                 Result.message = "应用注册成功";
                 Result.data = app.token;
-                Models.App.tokens[wkey.wkey + iapp] = app.token + ":" + tokens[1];
+                Models.App.tokens[wkey.wkey + iapp] = tokens.Length > 1 ? app.token + ":" + tokens[1] : app.token;
             }
             else
             {

@@ -91,5 +91,20 @@ namespace prirovia.Tests
             Directory.Delete(wrong, true);
             Directory.Delete(empty, true);
         }
+
+        /// <summary>
+        /// An archive row that the save refuses (an account without sid) fails the import; the tenant's old rows
+        /// and the read table files stay.
+        /// </summary>
+        [Fact]
+        public void FailedSaveKeepsOldRowsAndFiles()
+        {
+            Seed("t10imp05", "t10imp05");
+            var dir = Export("t10imp05", ("Account", new[] { new Models.Account { id = "t10imp05a2", account = "nosid" } }));
+            Assert.False(Import.Handle(dir, "t10imp05"));
+            Assert.Equal(new[] { "a:old", "g:OrganName=old" }, Rows("t10imp05"));
+            Assert.True(File.Exists(Path.Combine(dir, "Account.table")));
+            Directory.Delete(dir, true);
+        }
     }
 }

@@ -19,9 +19,10 @@ public class Caches
 		var token = Welnonex.Caching.Cache.Get(wkey + "_ding_access_token");
 		if(string.IsNullOrEmpty(token))
 		{
+			using var own = db == null ? new Models.MyContext() : null;
 			if(db == null)
 			{
-                db = new Models.MyContext();
+                db = own;
             }
             var client = new Welnonex.Dingtalk.Context(new Dictionary<string, string>() {
 					{ "appKey", Models.Setting.Get(wkey,"DingAppKey",db) },
@@ -50,9 +51,10 @@ public class Caches
 		var token = Welnonex.Caching.Cache.Get(wkey + "_wxwork_access_token");
 		if (string.IsNullOrEmpty(token))
 		{
+            using var own = db == null ? new Models.MyContext() : null;
             if (db == null)
             {
-                db = new Models.MyContext();
+                db = own;
             }
             string CorpId = Models.Setting.Get(wkey, "WxWorkCorpId", db);
             string AgentId = Models.Setting.Get(wkey, "WxWorkAgentId", db);

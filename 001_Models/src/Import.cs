@@ -28,6 +28,7 @@ public class Import
     public int rows;
     private string wkey = "";
     private string path = "";
+    private List<string> read = new List<string>();
     /// <summary>
     /// 创建导入任务
     /// </summary>
@@ -49,13 +50,14 @@ public class Import
         // Counters restart so each run reports only its own tables and rows.
         rows = 0;
         table = 0;
-        // Clear commits alone, so if an insert throws, false returns with the tenant's old rows
-        // already gone.
-        if (Clear() == true)
+        // One transaction covers the clear and the inserts, so a failed insert or save rolls the
+        // clear back and the tenant's old rows stay.
+        using var db = new Models.MyContext();
+        using var tx = db.Database.BeginTransaction();
+        if (Clear(db) == true)
         {
             try
             {
-                var db = new Models.MyContext();
                 Insert<Models.Account>(db);
                 Insert<Models.App>(db);
                 Insert<Models.AppMenu>(db);
@@ -70,6 +72,8 @@ public class Import
                 Insert<Models.Setting>(db);
                 // Every table is staged on one context and written by this single save.
                 db.SaveChanges();
+                tx.Commit();
+                read.ForEach(File.Delete);
                 Console.WriteLine("Import table:" + table + " rows:" + rows);
                 return true;
             }
@@ -84,12 +88,10 @@ public class Import
     /// <summary>
     /// 清理数据
     /// </summary>
-    public bool Clear()
+    public bool Clear(Models.MyContext db)
     {
         try
         {
-            var db = new Models.MyContext();
-
             db.RemoveRange(db.Account.Where(a => a.wkey == wkey)); //账号
             db.RemoveRange(db.App.Where(a => a.wkey == wkey)); //应用
             db.RemoveRange(db.AppMenu.Where(a => a.wkey == wkey)); //菜单
@@ -103,6 +105,7 @@ public class Import
             db.RemoveRange(db.Roles.Where(a => a.wkey == wkey)); //角色
             db.RemoveRange(db.Setting.Where(a => a.wkey == wkey)); //系统设置
             // One save removes all twelve tables; any error returns false and nothing is imported.
+            // The save joins the caller's transaction, so it is kept only if the import commits.
             db.SaveChanges();
             return true;
         }
@@ -137,8 +140,8 @@ public class Import
                     rows += rs.Count;
                 }
             }
-            // The file is deleted once read, whether or not it held rows.
-            File.Delete(file);
+            // The file is deleted once the import commits, whether or not it held rows.
+            read.Add(file);
         }
     }
 
@@ -200,10 +203,14 @@ public class Import
             }
         }
         var itp = new Import(path, wkey);
-        // The folder is deleted only after a successful import; on failure unread files stay.
+        // The folder is deleted only after a successful import, and never when it is the current
+        // directory; on failure its files stay.
         if (itp.All())
         {
-            Directory.Delete(path, true);
+            if (!string.IsNullOrEmpty(path))
+            {
+                Directory.Delete(path, true);
+            }
             return true;
         }
         return false;

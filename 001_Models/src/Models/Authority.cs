@@ -53,6 +53,7 @@ namespace Models
                 isNew = true;
                 db = new MyContext();
             }
+            using var own = isNew ? db : null;
             var info = db.Authority.Where(a => a.wkey == wkey && a.app == app && a.code == code).FirstOrDefault();
             if (info == null)
             {

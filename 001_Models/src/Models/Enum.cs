@@ -73,6 +73,7 @@ namespace Models
                 isNew = true;
                 db = new MyContext();
             }
+            using var own = isNew ? db : null;
             var info = db.Enum.Where(a => a.wkey == wkey && a.key == key && string.IsNullOrEmpty(a.app)).FirstOrDefault();
             if (info == null)
             {
@@ -119,9 +120,10 @@ namespace Models
             {
                 return "";
             }
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             if (string.IsNullOrEmpty(app))
             {
@@ -160,9 +162,10 @@ namespace Models
 
         public static List<Enum> GetList(string wkey, string parent, string app, MyContext db = null)
         {
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             var result = db.Enum.Where(c => c.wkey == wkey && c.parent == parent && c.app == app && c.state == 1);
             foreach (var item in result)

@@ -45,6 +45,7 @@ namespace Models
                 isDefatultDb = true;
                 db = new MyContext();
             }
+            using var own = isDefatultDb ? db : null;
             Label item = db.Label.Where(u => u.wkey == wkey && u.key == key).FirstOrDefault();
             if (item == null)
             {
@@ -83,9 +84,10 @@ namespace Models
             {
                 return "";
             }
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             var item = db.Label.Where(u => u.wkey == wkey && u.key == key).FirstOrDefault();
             if (item == null)
@@ -116,9 +118,10 @@ namespace Models
             string value = Cache.Get(wkey + "-label-" + key);
             if (string.IsNullOrEmpty(value))
             {
+                using var own = db == null ? new MyContext() : null;
                 if (db == null)
                 {
-                    db = new MyContext();
+                    db = own;
                 }
                 var item = db.Label.Where(u => u.wkey == wkey && u.key == key).FirstOrDefault();
                 if (item == null)
@@ -134,7 +137,7 @@ namespace Models
                     {
                         // The write uses its own context so a failure cannot affect the caller's
                         // context; if the save fails the label is still returned and cached.
-                        MyContext db2 = new MyContext();
+                        using MyContext db2 = new MyContext();
                         db2.Add(item);
                         db2.SaveChanges();
                     }
@@ -148,7 +151,7 @@ namespace Models
                     item.label = label;
                     try
                     {
-                        MyContext db2 = new MyContext();
+                        using MyContext db2 = new MyContext();
                         db2.Update(item);
                         db2.SaveChanges();
                     }
@@ -174,9 +177,10 @@ namespace Models
         /// </summary>
         public static List<Label> GetList(string wkey, string parent, MyContext db = null)
         {
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             return db.Label.Where(c => c.wkey == wkey).
                                                 OrderBy(c => c.label).ToList();

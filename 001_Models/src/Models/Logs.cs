@@ -52,6 +52,7 @@ namespace Models
                     defaultDb = true;
                     db = new MyContext();
                 }
+                using var own = defaultDb ? db : null;
                 Logs log = new Logs();
                 log.id = db.NewId();
                 log.wkey = wKey;

@@ -72,9 +72,10 @@ namespace Models
                 string value = Cache.Get("organ-name-" + wkey + id);
                 if (string.IsNullOrEmpty(value))
                 {
+                    using var own = db == null ? new MyContext() : null;
                     if (db == null)
                     {
-                        db = new MyContext();
+                        db = own;
                     }
                     value = db.Organ.Where(a => a.wkey == wkey && a.id == id).Select(a => a.name).FirstOrDefault();
                     if (!string.IsNullOrEmpty(value))
@@ -97,9 +98,10 @@ namespace Models
 
         public static List<Organ> GetList(string wkey, string organ, MyContext db = null)
         {
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             // The id prefix match returns the organ and all organs whose id starts with it; only
             // state 1 rows are included.

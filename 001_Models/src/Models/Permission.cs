@@ -65,9 +65,10 @@ namespace Models
             // only when the caller passes none.
             if (Welnonex.StringExtend.IsNotNullAndEmpty(wkey) && Welnonex.StringExtend.IsNotNullAndEmpty(sid))
             {
+                using var own = db == null ? new MyContext() : null;
                 if (db == null)
                 {
-                    db = new MyContext();
+                    db = own;
                 }
                 // Codes are comma-separated and matched by prefix, so "sys" is matched by a stored
                 // code such as "sys.user". The whole input is used as the prefix when it holds a
@@ -158,9 +159,10 @@ namespace Models
         /// <returns></returns>
         public static bool ForSystem(string wkey, string sid, string code, MyContext db = null)
         {
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             // Only rows with an empty organ count as system grants. Organisation-scoped rows are
             // ignored here.
@@ -223,9 +225,10 @@ namespace Models
         /// <returns></returns>
         public static Dictionary<string, bool> ForSystemList(string wkey, string sid, string code, MyContext db = null)
         {
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             // Only granted codes appear as keys, each with true. Callers must treat a missing key
             // as not granted.
@@ -281,9 +284,10 @@ namespace Models
         {
             if (Welnonex.StringExtend.IsNotNullAndEmpty(wkey) && Welnonex.StringExtend.IsNotNullAndEmpty(sid))
             {
+                using var own = db == null ? new MyContext() : null;
                 if (db == null)
                 {
-                    db = new MyContext();
+                    db = own;
                 }
                 // Any role in the organisation, or any active non-empty code for it, is enough.
                 // The kind of role or code is not checked.
@@ -312,9 +316,10 @@ namespace Models
                 Welnonex.StringExtend.IsNotNullAndEmpty(sid) &&
                 Welnonex.StringExtend.IsNotNullAndEmpty(organ))
             {
+                using var own = db == null ? new MyContext() : null;
                 if (db == null)
                 {
-                    db = new MyContext();
+                    db = own;
                 }
                 // "organs" and "empty" are not organisation codes. They ask whether the account
                 // holds the code in any organisation, drawing on rows with a non-empty organ plus

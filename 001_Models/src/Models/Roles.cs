@@ -70,6 +70,7 @@ namespace Models
                 f = true;
                 db = new MyContext();
             }
+            using var own = f ? db : null;
             // A role is identified by tenant and code. An existing one is returned as is, and its
             // name, type and permission are not updated.
             var m = db.Roles.Where(a => a.wkey == wkey && a.code == code).FirstOrDefault();
@@ -106,9 +107,10 @@ namespace Models
         /// <returns></returns>
         public static string GetName(string wkey, string code, MyContext db)
         {
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             var m = db.Roles.Where(a => a.wkey == wkey && a.code == code).FirstOrDefault();
             if (m != null)

@@ -93,9 +93,9 @@ namespace Models
                     autoSave = true;
                     db = new MyContext();
                 }
-                // AsEnumerable loads every matching row into memory. The last one in the order the
-                // database returned is the one updated.
-                var exist = db.Setting.Where(a => a.wkey == wkey && a.key == key).AsEnumerable().LastOrDefault();
+                using var own = autoSave ? db : null;
+                // The row with the lowest id is updated, the same one Get reads.
+                var exist = db.Setting.Where(a => a.wkey == wkey && a.key == key).OrderBy(o => o.id).FirstOrDefault();
                 if (exist == null)
                 {
                     exist = new Setting { wkey = wkey, id = db.NewId() };
@@ -114,12 +114,12 @@ namespace Models
                     }
                     db.Update(exist);
                 }
-                // The cache is written before saving, so it holds the new value even when the save
-                // fails or the caller never saves.
-                Welnonex.Caching.Cache.Set(wkey + "_setting_" + key, value, 300);
                 // Reports success without saving when the context came from the caller.
                 if (!autoSave || db.SaveChanges() > 0)
                 {
+                    // Cached only once saved here; with the caller's context it is cached before the
+                    // caller saves.
+                    Welnonex.Caching.Cache.Set(wkey + "_setting_" + key, value, 300);
                     result.success = true;
                     result.message = "操作成功";
                     result.data = exist.id;
@@ -143,9 +143,10 @@ namespace Models
         /// </summary>
         public static string Get(string wkey, string key, string defaultValue, MyContext db)
         {
+            using var own = db == null ? new MyContext() : null;
             if (db == null)
             {
-                db = new MyContext();
+                db = own;
             }
             var setting = db.Setting.Where(a => a.wkey == wkey && a.key == key).OrderBy(o => o.id).FirstOrDefault();
             if (setting != null)

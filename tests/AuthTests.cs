@@ -196,6 +196,24 @@ namespace prirovia.Tests
         }
 
         [Fact]
+        public void SetPwdResetsTheSidOfItsOwnTenantOnly()
+        {
+            using (var db = new Models.MyContext())
+            {
+                foreach (var t in new[] { "t9auth0011", "t9auth0012" })
+                {
+                    db.Account.Add(new Models.Account { id = Guid.NewGuid().ToString("N"), wkey = t, sid = "s9mobile", account = "m9", password = "old", state = 1 });
+                }
+                db.SaveChanges();
+            }
+            Assert.True(Models.Account.SetPwd("t9auth0011", "s9mobile", "new").success);
+            using (var db = new Models.MyContext())
+            {
+                Assert.Equal("new,old", string.Join(",", db.Account.Where(a => a.sid == "s9mobile").OrderBy(a => a.wkey).Select(a => a.password)));
+            }
+        }
+
+        [Fact]
         public async Task AreaAnswersByParentDepthIdNameAndTree()
         {
             var client = app.Client("area.h9.test", T);

@@ -65,7 +65,7 @@ public class Utility
     }
     public static string OrganPath(string wkey, string organ)
     {
-        var db = new Models.MyContext();
+        using var db = new Models.MyContext();
         if (string.IsNullOrEmpty(organ))
         {
             return "";
@@ -249,7 +249,7 @@ public class Utility
         using var paint = new SKPaint();
 
         //1. 画背景
-        canvas.DrawColor(BgColors[rand.Next(0, BgColors.Length - 1)], SKBlendMode.Src);
+        canvas.DrawColor(BgColors[rand.Next(0, BgColors.Length)], SKBlendMode.Src);
 
         //2. 画字符串
         for (int i = 0; i < code.Length; i++)
@@ -257,14 +257,14 @@ public class Utility
             //创建字体
             paint.IsAntialias = true;
             paint.TextSize = GetFontSize(width, code.Length);
-            var typeface = SKTypeface.FromFamilyName(fonts[rand.Next(0, fonts.Length - 1)],
+            var typeface = SKTypeface.FromFamilyName(fonts[rand.Next(0, fonts.Length)],
 
          SKFontStyleWeight.SemiBold,
          SKFontStyleWidth.ExtraCondensed,
          SKFontStyleSlant.Upright);
             paint.Typeface = typeface; ;
             //颜色
-            paint.Color = Colors[rand.Next(0, Colors.Length - 1)];
+            paint.Color = Colors[rand.Next(0, Colors.Length)];
 
             //绘制text
             canvas.DrawText(code[i].ToString(), (i + 1) * 16, 28, paint);
@@ -308,15 +308,15 @@ public class Utility
             }
 
             // 创建图像
-            var image = new SKBitmap(w, h, SKColorType.Rgba8888, SKAlphaType.Premul);
-            var canvas = new SKCanvas(image);
+            using var image = new SKBitmap(w, h, SKColorType.Rgba8888, SKAlphaType.Premul);
+            using var canvas = new SKCanvas(image);
 
             // 透明背景
             canvas.DrawColor(SKColors.Transparent, SKBlendMode.Src);
 
             // 绘制文字
             int index = 60;
-            SKPaint paint = new SKPaint();
+            using SKPaint paint = new SKPaint();
             SKColor forColor = new SKColor(255, 210, 210, 210);
             foreach (char c in txt.ToUpper())
             {
@@ -329,8 +329,9 @@ public class Utility
                 index += (allLetters.IndexOf(c) < 0 ? (int)(fontsize * 1.3) : (fontsize - 3));
             }
 
-            image = Rotate(image, 15);
-            return Welnonex.Convert.ToBytes(image.Encode(SKEncodedImageFormat.Png, 100).AsStream());
+            using var rotated = Rotate(image, 15);
+            using var data = rotated.Encode(SKEncodedImageFormat.Png, 100);
+            return Welnonex.Convert.ToBytes(data.AsStream());
         }
         catch (Exception ex)
         {

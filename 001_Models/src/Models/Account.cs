@@ -152,6 +152,16 @@ namespace Models
             //检查是否有非本人的相同账号
             if (db.Account.Count(a => a.wkey == wkey && a.sid != sid && a.account == account) == 0)
             {
+                var OldAccount = db.Account.Where(a => a.wkey == wkey && a.sid == sid).FirstOrDefault();
+                if (OldAccount != null)
+                {
+                    OldAccount.account = account;
+                    OldAccount.name = name;
+                    OldAccount.role = role;
+                    if (isNew)
+                        db.SaveChanges();
+                    return OldAccount.sid;
+                }
                 Account NewAccount = new Account()
                 {
                     id = db.NewId(),
@@ -319,7 +329,7 @@ namespace Models
             {
                 rlt.message = "请填写登录账号";
             }
-            if (string.IsNullOrEmpty(password))
+            else if (string.IsNullOrEmpty(password))
             {
                 rlt.message = "请填写账号密码";
             }
@@ -379,11 +389,12 @@ namespace Models
 		/// <summary>
 		/// 设置用户密码
 		/// </summary>
+		/// <param name="wkey"></param>
 		/// <param name="Sid"></param>
 		/// <param name="Password"></param>
 		/// <param name="db"></param>
 		/// <returns></returns>
-		public static ApiResult<string> SetPwd(string Sid, string Password, MyContext db = null)
+		public static ApiResult<string> SetPwd(string wkey, string Sid, string Password, MyContext db = null)
         {
             ApiResult<string> rlt = new ApiResult<string>();
             try
@@ -392,7 +403,7 @@ namespace Models
                 {
                     db = new MyContext();
                 }
-                var info = db.Account.Where(a => a.sid == Sid).SingleOrDefault();
+                var info = db.Account.Where(a => a.wkey == wkey && a.sid == Sid).SingleOrDefault();
                 if (info == null)
                 {
                     rlt.message = "用户Id无效";

@@ -123,9 +123,9 @@ namespace AspNetCore
             // Vue is tracking.
             WriteLiteral(";\r\n    var form = { id: \'\', name: \'\', fullname: \'\', type: \'\', sort: \'\', parent: \'\', parentName: \'无\', state: true };\r\n    new Vue({\r\n        el: \'#app\', router: new VueRouter({ mode: \'history\' }),\r\n        data: function () {\r\n            ds.form = {}\r\n            ds.mask = false\r\n            ds.types = types\r\n            for (var i in form) { ds.form[i] = form[i] };\r\n            return ds\r\n        },\r\n        methods: {\r\n            pager() {\r\n                post(location.pathname + \'?do=pager\', { key: this.key }).then(res => {\r\n                    this.rows = res.rows;\r\n                    this.message = res.message;\r\n                })\r\n            },\r\n            refresh() {\r\n                this.rows = []\r\n                this.page = 1\r\n                this.pager()\r\n            },\r\n            pageset(val) {\r\n                this.page = val\r\n                this.pager()\r\n            },\r\n            close() {\r\n                this.mask = false\r\n            },\r\n            toAdd() {\r\n                for (v");
             // toAdd leaves parent empty, which makes the new entry top level. toEdit resets first
-            // and then overlays the fetched record. Any field the response lacks or holds as 0,
-            // false or an empty string keeps the template value, and the dialog stays shut if the
-            // lookup fails.
+            // and then overlays the fetched record. Only a field the response lacks keeps the
+            // template value, so a disabled state or a weight of 0 is shown as stored, and the
+            // dialog stays shut if the lookup fails.
             WriteLiteral(@"ar i in form) { this.form[i] = form[i] }
                 this.mask = true
             },
@@ -140,7 +140,7 @@ namespace AspNetCore
                 for (var i in form) { t.form[i] = form[i] };
                 post(location.pathname + '?do=get', { id: id }).then(res => {
                     if (res.success) {
-                        for (var i in form) { t.form[i] = res[i] || form[i] };
+                        for (var i in form) { t.form[i] = i in res ? res[i] : form[i] };
                         t.mask = true;
                     } else {
                         Vue.prototype.$message({ type: 'info', message: res.message });

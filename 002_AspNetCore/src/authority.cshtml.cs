@@ -55,8 +55,9 @@ namespace AspNetCore
 #line default
 #line hidden
             // The position of each entry in types must equal its value. toAdd and typeChange look
-            // up types[value].text. The form template is copied field by field, so resetting the
-            // form never shares or changes the template object.
+            // up types[value].text; toAdd starts on the type being viewed when types offers it,
+            // else on the template's type. The form template is copied field by field, so
+            // resetting the form never shares or changes the template object.
             WriteLiteral("\' === \'True\';\r\n        var form = { editcode: \'\', app: \'\', code: \'\', name: \'\', type: 0, description: \'\', text: \'\' };\r\n        var types = [{ value: 0, label: \'系统权限\', text: \'系统管理功能的操作权限\' }, { value: 1, label: \'业务权限\', text: \'根据业务模块的分配权限\' }];\r\n        more && (types = types.concat([{ value: 2, label: \'机构权限\', text: \'根据组织机构（部门）分配权限\' }]));\r\n        new Vue({\r\n            el: \'#app\',\r\n            data: function () {\r\n                ds.form = {}\r\n                ds.mask = false\r\n                ds.apps = apps\r\n                ds.codetype = 0\r\n                ds.more = more\r\n                ds.types = types\r\n                for (var i in form) { ds.form[i] = form[i] };\r\n                ds.form.text = types[0].text\r\n                return ds\r\n            },\r\n            methods: {\r\n                pager() {\r\n                    post(location.pathname + \'?do=list\', { page: this.page, key: this.key, type: this.codetype }).then(res => {\r\n                        this.rows = res.rows;\r\n                        this.page = r");
             // Page, total and message come back from the server and replace the local values, so
             // the pager shows whatever page the server returned.
@@ -84,8 +85,8 @@ namespace AspNetCore
                 },
                 toAdd() {
                     for (var i in form) { this.form[i] = form[i] }
-                    this.form.type = this.codetype
-                    this.form.text = types[this.codetype].text
+                    types[this.codetype] && (this.form.type = this.codetype)
+                    this.form.text = types[this.form.type].text
                     this.mask = true
                 },
                 toEdit(code, app) {

@@ -66,8 +66,8 @@ namespace AspNetCore
                                 <el-option value=""self"" label=""发起人自己""></el-option>
                             </el-select>
 ");
-            // The contact picker only sets appoint.select. node.staff and node.names are filled
-            // from it later in setNode.
+            // The contact picker sets appoint.select and keeps appoint.staff and appoint.names in
+            // step with it. node.staff and node.names are filled from it later in setNode.
             WriteLiteral(@"                            <el-button icon=""el-icon-thumb"" type=""primary"" v-on:click=""dingSelectShow"" v-if=""node.mode == 'appoint'"">选择人员</el-button>
                         </el-form-item>
                         <el-form-item label="" "" v-loading=""loading"">
@@ -297,8 +297,9 @@ namespace AspNetCore
                 t.select.names = ''
                 t.select.notify = '");
             // changeMode also runs when the reject option changes. Each run rebuilds
-            // appoint.select from appoint.staff and appoint.names, which only showNode fills, so
-            // people picked since the dialog opened are replaced by the stored ones.
+            // appoint.select from appoint.staff and appoint.names, which showNode fills from the
+            // node and the contact picker from its pick, so people picked since the dialog opened
+            // are kept.
             WriteLiteral(@"'
                 t.select.confluence = ''
 
@@ -345,6 +346,8 @@ namespace AspNetCore
             },
             dingSelectChange(val) {
                 this.appoint.select = val
+                this.appoint.staff = val.map(i => i.value).join()
+                this.appoint.names = val.map(i => i.label).join()
             }
         },
         mounted() {

@@ -153,7 +153,7 @@ using Newtonsoft.Json;
                 for (var i in form) { t.form[i] = form[i] }
                 if (data.app && data.app != '_empty') {
                     t.form.app = data.app
-                    if (data.key && data.key != '_empty') {
+                    if (data.key && data.key != data.app) {
                         t.form.parent = data.key
                     }
                 } else if (data.key && data.key != '_empty') {
@@ -161,9 +161,9 @@ using Newtonsoft.Json;
                 }
                 t.mask = true
 ");
-            // Adding under '_empty' leaves parent empty. Otherwise a real key becomes the parent
-            // and is shown as a prefix in the Key input. App is copied only when it is set and is
-            // not '_empty'.
+            // Adding under '_empty' or an app's root node leaves parent empty, as both stand for the
+            // top level. Otherwise a real key becomes the parent and is shown as a prefix in the
+            // Key input. App is copied only when it is set and is not '_empty'.
             WriteLiteral(@"            },
             toEdit(data, node) {
                 let t = this;
@@ -172,7 +172,7 @@ using Newtonsoft.Json;
                 for (var i in form) { t.form[i] = form[i] }
                 post(location.pathname + '?do=get', { id: data.id }).then(res => {
                     if (res.success) {
-                        for (var i in form) { t.form[i] = res[i] || form[i] }
+                        for (var i in form) { t.form[i] = i in res ? res[i] : form[i] }
                         t.mask = true
                     } else {
                         Vue.prototype.$message({ type: 'info', message: res.message });
@@ -208,14 +208,15 @@ using Newtonsoft.Json;
                         if (!ctxData) {
                             ctxData = t.form;
                         } else if (t.form.id) {
-                            ctxData.key = t.form.parent + '-' + t.form.key;
+                            ctxData.key = (t.form.parent ? t.form.parent + '-' : '') + t.form.key;
                             ctxData.label = t.form.label;
                         } else if (ctxStore) {
-                            t.$refs.tree.append({ id: res.data, app: t.form.app, key: t.form.");
-            // A saved key is parent + '-' + key, so parent 'sex' and key 'm' give 'sex-m'. An edit
-            // (form.id set) renames the node in place. A new entry is appended under the node
-            // whose key equals form.parent, with the id the server returned in res.data.
-            WriteLiteral(@"parent + '-' + t.form.key, label: t.form.label }, t.form.parent);
+                            t.$refs.tree.append({ id: res.data, app: t.form.app, key: (t.form.parent ? t.form.parent + '-' : '') + t.form.");
+            // A saved key is parent + '-' + key, so parent 'sex' and key 'm' give 'sex-m', and a
+            // top-level key has no prefix. An edit (form.id set) renames the node in place. A new
+            // entry is appended under the node it was added from, '_empty' included, with the id
+            // the server returned in res.data.
+            WriteLiteral(@"key, label: t.form.label }, ctxData);
                         }
                         t.mask = false;
                         Vue.prototype.$message({ type: 'success', message: res.message });

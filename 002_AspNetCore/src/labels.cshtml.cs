@@ -85,7 +85,7 @@ using Newtonsoft.Json;
                         app.$message({ type: rlt.success ? 'success' : 'error', message: rlt.message });
                     });
                 }).catch(() => {
-                    app.$message({ type: 'info', message: '删除操作已取消' });
+                    app.$message({ type: 'info', message: '编辑操作已取消' });
                 });
             }
         }, created() {

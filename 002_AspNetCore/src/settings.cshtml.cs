@@ -101,7 +101,7 @@ WriteLiteral(@" row.key, value: value }).then(res => {
                         Vue.prototype.$message({ type: res.success ? 'success' : 'error', message: res.message });
                     });
                 }).catch(() => {
-                    Vue.prototype.$message({ type: 'info', message: '删除操作已取消' });
+                    Vue.prototype.$message({ type: 'info', message: '编辑操作已取消' });
                 });
             }
         }, created() {

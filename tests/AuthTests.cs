@@ -98,6 +98,7 @@ namespace prirovia.Tests
             Assert.False((bool)(await AppFixture.Post(browser, "/login?do=qrtoken", new { code = "qr-h9-2" }))["success"]);
             Assert.Equal(HttpStatusCode.Redirect, (await browser.GetAsync("/")).StatusCode);
             Assert.True((bool)(await AppFixture.Post(browser, "/login?do=qrtoken", new { code = "qr-h9-1" }))["success"]);
+            Assert.False((bool)(await AppFixture.Post(app.Client("qr.h9.test", T), "/login?do=qrtoken", new { code = "qr-h9-1" }))["success"]);
             using (var db = new Models.MyContext())
             {
                 Assert.Equal(1, db.Logs.Count(a => a.wkey == T && a.comments.Contains("扫码登录")));

@@ -142,6 +142,8 @@ namespace prirovia.Tests
             // back：在 iframe 中打开 back 地址，带同样的参数
             var back = await (await open("/app/h2/p?back=http://h2.h6.test/back", null)).Content.ReadAsStringAsync();
             Assert.Contains("src=\"http://h2.h6.test/back?ehost=https.h6.test", back);
+            // 别的站点的 back 不带会话参数打开，照常转到应用
+            Assert.StartsWith("https://h2.h6.test/p?", (await open("/app/h2/p?back=http://other.h6.test/back", null)).Headers.Location.ToString());
         }
 
         static async Task<JObject> Upload(HttpClient client, int size, params (string name, string value)[] fields)
@@ -168,6 +170,7 @@ namespace prirovia.Tests
             Assert.Equal("aaa", File.ReadAllText(file));
             Assert.Equal((string)local["path"], (string)local["url"]);
             Directory.Delete(Path.Combine(AppFixture.Root, "upload", "h6test"), true);
+            Assert.Equal("上传目录无效，请检查folder参数", (string)(await Upload(client, 3, ("folder", "../h6out")))["message"]);
             // 云存储替身写到 WLN_STORAGE_ROOT；匿名上传凭 Token 加密的到期时间或账号 sessionkey
             var storage = Path.Combine(Path.GetTempPath(), "prirovia-h6-storage");
             Environment.SetEnvironmentVariable("WLN_STORAGE_ROOT", storage);
@@ -204,6 +207,9 @@ namespace prirovia.Tests
             Assert.Contains("缺少“uid”参数", await other.GetStringAsync("/transfer"));
             Assert.Contains("缺少“code”参数", await other.GetStringAsync("/transfer/admin"));
             Assert.Equal(HttpStatusCode.Redirect, (await other.GetAsync("/prirovia/profile")).StatusCode);
+            // 未设置 Token 时不凭无密钥的 code 登录
+            Models.Setting.Set(t, "Token", "", "");
+            Assert.Contains("授权验证失败", await other.GetStringAsync("/transfer/admin/" + Welnonex.Encryptor.Md5Encryptor16("admin").ToLower()));
         }
 
         /// <summary>

@@ -64,6 +64,15 @@ namespace prirovia.Tests
             Models.Setting.Set("t00000004", "VerifyCode", "true", "");
             var res = await AppFixture.Post(client, "/login?do=login", new { account = "admin", password = AppFixture.Pwd("admin123"), verifycode = "zzzz" });
             Assert.Equal("验证码错误，请重新填写", (string)res["message"]);
+            // 一张验证码只用于一次登录：同一 cookie 和验证码再次提交被拒
+            var cookie = image.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("verifycode=")).Split(';')[0];
+            var code = Welnonex.Encryptor.AesDecrypt(System.Uri.UnescapeDataString(cookie.Substring(11)), Utility.SessionEncryptKey);
+            foreach (var expect in new[] { "登录成功", "验证码错误，请重新填写" })
+            {
+                var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "/login?do=login") { Content = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new { account = "admin", password = AppFixture.Pwd("admin123"), verifycode = code }), System.Text.Encoding.UTF8, "application/json") };
+                req.Headers.Add("Cookie", cookie);
+                Assert.Equal(expect, (string)JObject.Parse(await (await app.Client("captcha.test", "t00000004").SendAsync(req)).Content.ReadAsStringAsync())["message"]);
+            }
         }
 
         [Fact]

@@ -104,7 +104,7 @@ WriteAttributeValue("", 2063, ViewBag.Assets, 2063, 15, false);
                 if (ViewBag.VerifyCode == "true")
                 {
                     WriteLiteral(@"                    <div>
-                        <label>验证码：</label><input v-model=""verifycode"" type=""text"" style=""width:112px;"" @keydown=""toSubmit($event)"" /><img src=""/login?do=verifycode"" v-on:click=""$event.target.src = '/login?do=verifycode&t=' + Date.now()"" title=""看不清？点击换一张"" style=""width:100px;height:38px;margin-left:10px;vertical-align:middle;cursor:pointer;"" />
+                        <label>验证码：</label><input v-model=""verifycode"" type=""text"" style=""width:112px;"" @keydown=""toSubmit($event)"" /><img ref=""vcode"" src=""/login?do=verifycode"" v-on:click=""$event.target.src = '/login?do=verifycode&t=' + Date.now()"" title=""看不清？点击换一张"" style=""width:100px;height:38px;margin-left:10px;vertical-align:middle;cursor:pointer;"" />
                     </div>
 ");
                 }
@@ -194,6 +194,7 @@ WriteAttributeValue("", 2063, ViewBag.Assets, 2063, 15, false);
       ");
                 WriteLiteral(@"                  } else {
                             Vue.prototype.$message({ message: res.message, type: 'error' })
+                            if (this.$refs.vcode) this.$refs.vcode.src = '/login?do=verifycode&t=' + Date.now()
                         }
                     })
                 },

@@ -105,7 +105,7 @@ namespace WebSite.Controllers
                             account.sessiontos = "";
                             account.sessionkey = System.Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16)).ToLower();
                             db.Update(account);
-                            db.SaveChangesAsync();
+                            db.SaveChanges();
                             filterContext.HttpContext.Response.Cookies.Append("ticket", account.GenTicket("prirovia", null, 14400));
                             filterContext.Result = Json(new { success = true });
                         }

@@ -87,7 +87,7 @@ namespace WebSite.Controllers
                     {
                         pr.message = "请先填写登录密码";
                     }
-                    else if (ini_verifycode == "true" && PostRequest("verifycode", "").ToLower() != Encryptor.AesDecrypt(GetCookies("verifycode"), Utility.SessionEncryptKey).ToLower())
+                    else if (ini_verifycode == "true" && (PostRequest("verifycode", "").ToLower() != Encryptor.AesDecrypt(GetCookies("verifycode"), Utility.SessionEncryptKey).ToLower() || Welnonex.Caching.Cache.GetAllowNull("verifycode_" + GetCookies("verifycode")) != null))
                     {
                         pr.message = "验证码错误，请重新填写";
                         pr.code = "101";
@@ -98,6 +98,12 @@ namespace WebSite.Controllers
                     }
                     if (string.IsNullOrEmpty(pr.message))
                     {
+                        if (ini_verifycode == "true")
+                        {
+                            //验证码只用于一次登录尝试
+                            Welnonex.Caching.Cache.Set("verifycode_" + GetCookies("verifycode"), "", 30 * 24 * 3600);
+                            Response.Cookies.Delete("verifycode");
+                        }
                         pr = Models.Account.Login(wkey.wkey, account, password, ClientIP, db);
                         if (pr.success)
                         {
@@ -108,9 +114,9 @@ namespace WebSite.Controllers
                                 et += 30 * 24 * 60 * 60;
                             }
                             Response.Cookies.Delete("session");
-                            Response.Cookies.Append("ticket", pr.data.GenTicket("prirovia", null, 14400).ToString());
+                            Response.Cookies.Append("ticket", pr.data.GenTicket("prirovia", null, (int)(et - now)).ToString());
                             Welnonex.Caching.Cache.Set(wkey.wkey + "_permission_" + pr.data.sid, "", 24 * 3600);
-                            db.SaveChangesAsync();
+                            db.SaveChanges();
                         }
                         else if (db.Account.Where(a => a.wkey == wkey.wkey).Count() == 0)
                         {
@@ -134,7 +140,7 @@ namespace WebSite.Controllers
             }
             else if (method == "qrtoken")
             {
-                var mc = new Models.MyContext();
+                using var mc = new Models.MyContext();
                 var code = PostRequest("code", "");
                 var ac = string.IsNullOrEmpty(code) ? null : mc.Account.Where(a => a.qrtoken == code && a.wkey == wkey.wkey).AsEnumerable().FirstOrDefault();
                 if (ac == null || string.IsNullOrEmpty(ac.sid))
@@ -144,6 +150,7 @@ namespace WebSite.Controllers
                 else
                 {
                     var key = Models.Setting.Get(wkey.wkey, "Token", "", mc);
+                    ac.qrtoken = "";
                     ac.sessiontos = "";
                     ac.sessionkey = Welnonex.Encryptor.SM4EncryptECBToHex(ac.sid + Welnonex.DateTools.Format("yyyy-MM-dd HH:mm:ss"), key, true).ToLower();
                     mc.Update(ac);
@@ -326,11 +333,12 @@ namespace WebSite.Controllers
             param.Add(new KeyValuePair<string, string>("wsession", acount.sessionkey));
             param.Add(new KeyValuePair<string, string>("xsession", acount.GenTicket(appinfo.app, Encryptor.Md5Encryptor16(appinfo.app + ":" + keystr).ToLower(), 3600).ToString()));
             var url = Welnonex.XServer.Common.CreateUrl(true, app, host, "/" + path, param.ToArray());
-            if (!string.IsNullOrEmpty(back))
+            //back 带着会话参数打开，只能是本站或该应用自己的地址
+            if (!string.IsNullOrEmpty(back) && Uri.TryCreate(new Uri(Request.Scheme + "://" + Request.Host), back, out var backuri) && (backuri.Host == UrlDomain || (Uri.TryCreate(host.Contains("://") ? host : "http://" + host.TrimStart('/'), UriKind.Absolute, out var apphost) && apphost.Host == backuri.Host)))
             {
                 ViewBag.NoHttps = "back";
-                ViewBag.BackUrl = back + url.Substring(url.LastIndexOf('?'));
-                ViewBag.AppUrl = back + url.Substring(url.LastIndexOf('?'));
+                ViewBag.BackUrl = backuri.AbsoluteUri + url.Substring(url.LastIndexOf('?'));
+                ViewBag.AppUrl = backuri.AbsoluteUri + url.Substring(url.LastIndexOf('?'));
                 return View();
             }
             if (appinfo.https == 0 && UrlReferer.StartsWith("https://"))
@@ -701,7 +709,7 @@ namespace WebSite.Controllers
                 try
                 {
                     var key = Models.Setting.Get(wkey.wkey, "Token", "", db);
-                    xsession = Encryptor.SM4DecryptECBFromHex(token, key, true);
+                    xsession = string.IsNullOrEmpty(key) ? "" : Encryptor.SM4DecryptECBFromHex(token, key, true);
                     if (Welnonex.Convert.ToLong(xsession) <= XCore.NowUnix)
                     {
                         xsession = "";
@@ -731,6 +739,10 @@ namespace WebSite.Controllers
             else if (this.Request.Form.Files[0].Length > 4 * 1024 * 1024)
             {
                 result.message = "所选文件大小超限，单个文件必须小于4M";
+            }
+            else if (!System.IO.Path.GetFullPath(PathTool.Map("/upload", folder, "x")).StartsWith(PathTool.Map("upload") + System.IO.Path.DirectorySeparatorChar))
+            {
+                result.message = "上传目录无效，请检查folder参数";
             }
             else
             {
@@ -836,7 +848,7 @@ namespace WebSite.Controllers
                 errorTitle = "缺少“code”参数";
                 return ErrorMsg("格式：transfer/{uid}/{code}/{path1}/{path2}/{path3}");
             }
-            if (code.ToLower() != teskey)
+            if (string.IsNullOrEmpty(keystr) || code.ToLower() != teskey)
             {
                 Welnonex.Log.Loger.Error("授权验证失败:" + topath);
                 var organ = Models.Setting.Get(wkey.wkey, "OrganName", "", db);
@@ -854,7 +866,7 @@ namespace WebSite.Controllers
                 return ErrorMsg("账号“" + uid + "”当前处于停用状态" + (string.IsNullOrEmpty(organ) ? "" : "<br/>【" + organ + "】"));
             }
             model.sessiontos = "";
-            model.sessionkey = Welnonex.Encryptor.Md5Encryptor32(model.sid + now).ToLower();
+            model.sessionkey = System.Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16)).ToLower();
             db.Update(model);
             db.SaveChanges();
             Response.Cookies.Delete("session");
@@ -915,7 +927,7 @@ namespace WebSite.Controllers
                     return ErrorMsg("账号“" + uid + "”当前处于停用状态" + (string.IsNullOrEmpty(organ) ? "" : "<br/>【" + organ + "】"));
                 }
                 model.sessiontos = "";
-                model.sessionkey = Welnonex.Encryptor.Md5Encryptor32(model.sid + now).ToLower();
+                model.sessionkey = System.Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16)).ToLower();
                 db.Update(model);
                 db.SaveChanges();
                 Response.Cookies.Delete("session");

@@ -76,20 +76,21 @@ namespace WebSite.Controllers
         {
             if (method == "qrtoken")
             {
-                var db = new MyContext();
+                using var db = new MyContext();
                 var qrcode = PostRequest("code", "");
                 Account account = string.IsNullOrEmpty(qrcode) ? null : db.Account.Where(a => a.qrtoken == qrcode && a.wkey == wkey.wkey).AsEnumerable().FirstOrDefault();
                 if (account == null || string.IsNullOrEmpty(account.sid))
                 {
                     return Json(new { success = false });
                 }
+                account.qrtoken = "";
                 account.sessiontos = "";
-                account.sessionkey = (account.sid + DateTools.Format("yyyy-MM-dd HH:mm:ss")).Md5Encryptor32().ToLower();
+                account.sessionkey = System.Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16)).ToLower();
                 db.Update(account);
+                Models.Logs.Add(wkey.wkey, account.sid, "account", "login", account.sid, "用户【" + account.account + "】扫码登录！", ClientIP, db);
                 db.SaveChanges();
                 Response.Cookies.Delete("session");
                 Response.Cookies.Append("token", (account.sid + "#" + (now + 7200)).AesEncrypt(Utility.CookieSafe));
-                Models.Logs.Add(wkey.wkey, account.sid, "account", "login", account.sid, "用户【" + account + "】扫码登录！", ClientIP, db);
                 Cache.Set(wkey.wkey + "_permission_" + account.sid, "", 86400);
                 return Json(new { success = true });
             }
@@ -127,7 +128,7 @@ namespace WebSite.Controllers
                     {
                         result.message = "请先填写登录验证码";
                     }
-                    else if (vcheck.ToLower() != GetCookies("verifycode").AesDecrypt(Utility.CookieSafe).ToLower())
+                    else if (vcheck.ToLower() != GetCookies("verifycode").AesDecrypt(Utility.CookieSafe).ToLower() || Cache.GetAllowNull("verifycode_" + GetCookies("verifycode")) != null)
                     {
                         result.message = "验证码错误，请重新填写";
                         result.code = "101";
@@ -135,6 +136,12 @@ namespace WebSite.Controllers
                 }
                 if (string.IsNullOrEmpty(result.message))
                 {
+                    if (Models.Setting.Get(wkey.wkey, "VerifyCode", "false", db) == "true")
+                    {
+                        //验证码只用于一次登录尝试
+                        Cache.Set("verifycode_" + GetCookies("verifycode"), "", 30 * 86400);
+                        Response.Cookies.Delete("verifycode");
+                    }
                     result = Account.Login(wkey.wkey, account1, passwd, ClientIP, db);
                     if (result.success)
                     {
@@ -146,7 +153,7 @@ namespace WebSite.Controllers
                         Response.Cookies.Delete("session");
                         Response.Cookies.Append("token", (result.data + "#" + expires).AesEncrypt(Utility.CookieSafe));
                         Cache.Set(wkey.wkey + "_permission_" + result.data, "", 86400);
-                        db.SaveChangesAsync();
+                        db.SaveChanges();
                     }
                     else if (db.Account.Where(a => a.wkey == wkey.wkey).Count() == 0)
                     {
@@ -468,7 +475,7 @@ namespace WebSite.Controllers
             {
                 var.Add(new { icon = "/svg/data.svg", name = "基础数据", link = "/system/enums" });
             }
-            if (this.wkey.organ != 1 && Permission.ForMenu(wkey.wkey, _sid, "System_Organ", codes, db))
+            if (this.wkey.organ != 1 && Permission.ForMenu(wkey.wkey, _sid, "System_Organs", codes, db))
             {
                 var.Add(new { icon = "/svg/organ.svg", name = "组织机构", link = "/system/organs" });
             }
@@ -555,7 +562,7 @@ namespace WebSite.Controllers
                 errorTitle = "缺少“code”参数";
                 return this.ErrorMsg("格式：transfer/{uid}/{code}/{path0}/{path1}/{path2}");
             }
-            if (code.ToLower() != md5)
+            if (string.IsNullOrEmpty(secret) || code.ToLower() != md5)
             {
                 Loger.Error("transfer:" + p);
                 var organName = Models.Setting.Get(wkey.wkey, "OrganName", "", db);
@@ -573,7 +580,7 @@ namespace WebSite.Controllers
                 return ErrorMsg("账号“" + uid + "”当前处于停用状态" + (string.IsNullOrEmpty(organName) ? "" : "<br/>【" + organName + "】"));
             }
             account.sessiontos = "";
-            account.sessionkey = (account.sid + now.ToString()).Md5Encryptor32().ToLower();
+            account.sessionkey = System.Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16)).ToLower();
             db.Update(account);
             db.SaveChanges();
             Response.Cookies.Delete("session");
@@ -635,7 +642,7 @@ namespace WebSite.Controllers
                     return ErrorMsg("账号“" + uid + "”当前处于停用状态" + (string.IsNullOrEmpty(organName) ? "" : "<br/>【" + organName + "】"));
                 }
                 account.sessiontos = "";
-                account.sessionkey = (account.sid + now.ToString()).Md5Encryptor32().ToLower();
+                account.sessionkey = System.Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16)).ToLower();
                 db.Update(account);
                 db.SaveChanges();
                 Response.Cookies.Delete("session");

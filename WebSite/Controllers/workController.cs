@@ -155,11 +155,10 @@ namespace WebSite.Controllers
             {
                 return Redirect("https://kod.example");
             }
-            var str1 = "devuser";
-            var str2 = "YOUR_LOGIN_PASSWORD";
-            var str  = Encryptor.Base64Encrypt(str1) + "|" + Encryptor.Md5Encryptor32(str2).ToLower();
-            var str3 = str.UrlEncode();
-            return Redirect("https://kod.example/?user/loginSubmit&login_token=" + str3);
+            var user = "devuser";
+            var password = "YOUR_LOGIN_PASSWORD";
+            var token = Encryptor.Base64Encrypt(user) + "|" + Encryptor.Md5Encryptor32(password).ToLower();
+            return Redirect("https://kod.example/?user/loginSubmit&login_token=" + token.UrlEncode());
         }
     }
 }

@@ -127,23 +127,23 @@ namespace WebSite.Controllers
         {
             var users = new List<object>();
             string depId = PostRequest("dept", "");
-            var urser = db.Account.Where(o => o.wkey == wkey.wkey && o.state > 0);
+            var query = db.Account.Where(o => o.wkey == wkey.wkey && o.state > 0);
             //按部门查询 没有子部门参数
             if (string.IsNullOrEmpty(depId) || depId == "1")
             {
-                urser = urser.Where(o => string.IsNullOrEmpty(o.department));
+                query = query.Where(o => string.IsNullOrEmpty(o.department));
             }
             else
             {
                 // department holds comma-separated ids; the whole id is matched.
-                urser = urser.Where(o => ("," + o.department + ",").Contains("," + depId + ","));
+                query = query.Where(o => ("," + o.department + ",").Contains("," + depId + ","));
             }
-            var query = urser.ToList();
-            if (query!=null&&query.Count>0)
+            var accounts = query.ToList();
+            if (accounts!=null&&accounts.Count>0)
             {
-                foreach (var dep in query)
+                foreach (var acc in accounts)
                 {
-                    users.Add(new { sid = dep.sid, name = dep.name });
+                    users.Add(new { sid = acc.sid, name = acc.name });
                 }
             }
             return Json(users);
@@ -156,17 +156,17 @@ namespace WebSite.Controllers
         /// </summary>
         private List<object> JoinUserChildren(MyContext db ,string depId) {
             var users = new List<object>();
-            var urser = db.Account.Where(o => o.wkey == wkey.wkey && o.state > 0);
+            var query = db.Account.Where(o => o.wkey == wkey.wkey && o.state > 0);
             //按部门查询 没有子部门参数
             if (string.IsNullOrEmpty(depId) || depId == "1")
             {
-                urser = urser.Where(o=> string.IsNullOrEmpty(o.department));
+                query = query.Where(o=> string.IsNullOrEmpty(o.department));
             }
             else
             {
-                urser = urser.Where(o => ("," + o.department + ",").Contains("," + depId + ","));
+                query = query.Where(o => ("," + o.department + ",").Contains("," + depId + ","));
             }
-            var accounts = urser.ToList();
+            var accounts = query.ToList();
             if (accounts.Count > 0)
             {
                 foreach (var acc in accounts)
@@ -181,24 +181,24 @@ namespace WebSite.Controllers
         /// </summary>
         private List<object> JoinDeptChildren(MyContext db, List<Models.Organ> list , string parent,string[] ids)
         {
-            var r = new List<object>();
+            var rows = new List<object>();
             if (list != null)
             {
                 // A cycle in the parent links would make this recurse without end.
-                foreach (var l in string.IsNullOrEmpty(parent) || parent == "1" ? list.Where(o => string.IsNullOrEmpty(o.parent)) : list.Where(o => o.parent == parent))
+                foreach (var organ in string.IsNullOrEmpty(parent) || parent == "1" ? list.Where(o => string.IsNullOrEmpty(o.parent)) : list.Where(o => o.parent == parent))
                 {
-                    var children = JoinDeptChildren(db, list, l.id, ids);
-                    if (ids.Contains(l.id)) {
-                        children = children.Concat(JoinUserChildren(db, l.id)).ToList();
-                        r.Add(new { value = l.id, label = l.name, children = children });
+                    var children = JoinDeptChildren(db, list, organ.id, ids);
+                    if (ids.Contains(organ.id)) {
+                        children = children.Concat(JoinUserChildren(db, organ.id)).ToList();
+                        rows.Add(new { value = organ.id, label = organ.name, children = children });
                     }
                     else
                     {
-                        r.Add(new { value = l.id, label = l.name, children = children });
+                        rows.Add(new { value = organ.id, label = organ.name, children = children });
                     }
                 }
             }
-            return r;
+            return rows;
         }
         #endregion
     }

@@ -61,7 +61,7 @@ namespace WebSite.Controllers
                 {
                     var isNameFull = true;
                     var parent = base.PostRequest("parent", "");
-                    var Dictionary = new Dictionary<string, string>();
+                    var matches = new Dictionary<string, string>();
                     var shortName = areaname;
                     // Names of two characters or fewer are matched as typed. Longer names lose one
                     // type suffix so that short forms match. The suffixes are tested from longest
@@ -138,29 +138,29 @@ namespace WebSite.Controllers
                                     {
                                         // Dictionary.Add throws if a code is already present. The
                                         // outer catch then returns an empty list.
-                                        Dictionary.Add(d.code,d.name);
+                                        matches.Add(d.code,d.name);
                                     }
                                 }
                                 if (c.name.Contains(shortName))
                                 {
-                                    Dictionary.Add(c.code, c.name);
+                                    matches.Add(c.code, c.name);
                                 }
                             }
                         }
                         if (p.name.Contains(shortName))
                         {
-                            Dictionary.Add(p.code, p.name);
+                            matches.Add(p.code, p.name);
                         }
                     }
-                    if (Dictionary.Count == 1 && Dictionary.First().Key.StartsWith(parent))
+                    if (matches.Count == 1 && matches.First().Key.StartsWith(parent))
                     {
-                        return Json(new { success = true, message = "success", id = Dictionary.First().Key, name = Dictionary.First().Value });
+                        return Json(new { success = true, message = "success", id = matches.First().Key, name = matches.First().Value });
                     }
-                    else if (Dictionary.Count > 1)
+                    else if (matches.Count > 1)
                     {
                         var item = new KeyValuePair<string, string>();
                         // Codes are ordered shortest first, so higher levels come first.
-                        var list = Dictionary.OrderBy(o => o.Key.Length).ToArray();
+                        var list = matches.OrderBy(o => o.Key.Length).ToArray();
                         if (!string.IsNullOrEmpty(parent))
                         {
                             // Only codes that begin with the parent code are kept. If this leaves

@@ -54,24 +54,24 @@ namespace WebSite.Controllers
                 {//使用自定义排序完成参数列表字母顺序排序
                     return small.Key.CompareTo(big.Key);
                 });
-                var _rlt = new System.Text.StringBuilder();
+                var checkString = new System.Text.StringBuilder();
                 foreach (KeyValuePair<string, string> p in kv)
                 {//按顺续拼接参数
                     if (!string.IsNullOrEmpty(p.Value) && p.Key != "sig")
                     {
-                        _rlt.Append(p.Value);
+                        checkString.Append(p.Value);
                     }
                 }
                 tokens = Models.App.GetToken(wkey.wkey, iapp, Database);
-                var k1 = _rlt.ToString();
+                var checkstr = checkString.ToString();
                 if (tokens.Length == 0)
                 {
                     this.Result.message = "api token error";
                     filterContext.Result = new JsonResult(this.Result);
                 }
-                else if (sig != Encryptor.Md5Encryptor32(k1 + tokens[0]))
+                else if (sig != Encryptor.Md5Encryptor32(checkstr + tokens[0]))
                 {
-                    if (tokens.Length < 2 || sig != Encryptor.Md5Encryptor32(k1 + tokens[1]))
+                    if (tokens.Length < 2 || sig != Encryptor.Md5Encryptor32(checkstr + tokens[1]))
                     {
                         this.Result.message = "api token error";
                         filterContext.Result = new JsonResult(this.Result);
@@ -354,12 +354,12 @@ namespace WebSite.Controllers
         /// <returns></returns>
         public IActionResult wsession()
         {
-            var k = GetRequest("key");
-            if (string.IsNullOrEmpty(k))
+            var key = GetRequest("key");
+            if (string.IsNullOrEmpty(key))
             {
                 return Json(new StatusResult<bool, string>(false, "key is missing"));
             }
-            var account = string.IsNullOrEmpty(k) ? null : Database.Account.Where(o => o.sessionkey == k && o.wkey == wkey.wkey).AsEnumerable().FirstOrDefault();
+            var account = string.IsNullOrEmpty(key) ? null : Database.Account.Where(o => o.sessionkey == key && o.wkey == wkey.wkey).AsEnumerable().FirstOrDefault();
             if (account == null)
             {
                 return Json(new StatusResult<bool, string>(false, "key is invalid"));
@@ -402,8 +402,8 @@ namespace WebSite.Controllers
             {
                 return Json(new ApiResult<object>() { message = "账号信息获取失败" });
             }
-            var apiR = new ApiResult<object>() { success = true, message = "success" };
-            apiR.data = new
+            var rlt = new ApiResult<object>() { success = true, message = "success" };
+            rlt.data = new
                 {
                     account.sid,
                     account.name,
@@ -417,7 +417,7 @@ namespace WebSite.Controllers
                     account.dinguserid,
                     avatar = account.avatar ?? "//" + Request.Host.Host + "/oem/avatar.jpg"
                 };
-            return Json(apiR);
+            return Json(rlt);
         }
         /// <summary>
         /// 获取应用域名
@@ -443,7 +443,7 @@ namespace WebSite.Controllers
         public IActionResult setting()
         {
             var key = GetRequest("key");//参数键
-            var v = GetRequest("value");//可选参数，缺失参数时添加参数
+            var value = GetRequest("value");//可选参数，缺失参数时添加参数
             if (string.IsNullOrEmpty(key))
             {
                 Result.message = "key is missing";
@@ -461,17 +461,17 @@ namespace WebSite.Controllers
                 }
                 if (setting == null)
                 {
-                    Database.Add(new Models.Setting() { id = Database.NewId(), wkey = wkey.wkey, app = iapp, key = key, value = string.IsNullOrEmpty(v) ? "" : v, description = "" });
+                    Database.Add(new Models.Setting() { id = Database.NewId(), wkey = wkey.wkey, app = iapp, key = key, value = string.IsNullOrEmpty(value) ? "" : value, description = "" });
                     Database.SaveChanges();
                     Result.success = true;
                     Result.message = "";
-                    Result.data = v;
+                    Result.data = value;
                 }
                 else
                 {
                     Result.success = true;
                     Result.message = setting.description;
-                    Result.data = string.IsNullOrEmpty(setting.value) ? v : setting.value;
+                    Result.data = string.IsNullOrEmpty(setting.value) ? value : setting.value;
                 }
                 if (key == "WxPayId" || key == "AliPayFor")
                 {//收款账号验证
@@ -496,43 +496,43 @@ namespace WebSite.Controllers
         public IActionResult getlabel()
         {
             var key = GetRequest("key");
-            var l = GetRequest("label");//可选参数，缺失标签时添加标签
+            var label = GetRequest("label");//可选参数，缺失标签时添加标签
             if (string.IsNullOrEmpty(key))
             {
                 Result.message = "key is missing";
             }
             else
             {
-                Models.Label label = Database.Label.Where(o => o.wkey == wkey.wkey && o.key == key && o.app == iapp).FirstOrDefault();
-                if (label == null)
+                Models.Label data = Database.Label.Where(o => o.wkey == wkey.wkey && o.key == key && o.app == iapp).FirstOrDefault();
+                if (data == null)
                 {
-                    label = Database.Label.Where(o => o.wkey == wkey.wkey && o.key == key && string.IsNullOrEmpty(o.app)).FirstOrDefault();
-                    if (label == null)
+                    data = Database.Label.Where(o => o.wkey == wkey.wkey && o.key == key && string.IsNullOrEmpty(o.app)).FirstOrDefault();
+                    if (data == null)
                     {//应用私有标签不存在，查找公共标签
-                        label = Database.Label.Where(o => o.wkey == wkey.wkey && o.key == key && string.IsNullOrEmpty(o.app) == false).FirstOrDefault();
+                        data = Database.Label.Where(o => o.wkey == wkey.wkey && o.key == key && string.IsNullOrEmpty(o.app) == false).FirstOrDefault();
                     }
                 }
-                if (label == null)
+                if (data == null)
                 {
-                    if (string.IsNullOrEmpty(l))
+                    if (string.IsNullOrEmpty(label))
                     {
                         Result.success = true;
                         Result.message = "not found key";
                     }
                     else
                     {
-                        Database.Add(new Models.Label() { id = Database.NewId(), wkey = wkey.wkey, app = iapp, key = key, label = l });
+                        Database.Add(new Models.Label() { id = Database.NewId(), wkey = wkey.wkey, app = iapp, key = key, label = label });
                         Database.SaveChanges();
                         Result.success = true;
                         Result.message = "success";
-                        Result.data = l;
+                        Result.data = label;
                     }
                 }
                 else
                 {
                     Result.success = true;
                     Result.message = "success";
-                    Result.data = string.IsNullOrEmpty(label.label) ? l : label.label;
+                    Result.data = string.IsNullOrEmpty(data.label) ? label : data.label;
                 }
             }
             return Json(Result);
@@ -581,23 +581,23 @@ namespace WebSite.Controllers
             }
             else
             {
-                Expression<Func<Models.Enum, bool>> e = a => a.wkey == wkey.wkey && a.parent == parent && a.state > 0;
+                Expression<Func<Models.Enum, bool>> exp = a => a.wkey == wkey.wkey && a.parent == parent && a.state > 0;
                 //定义优化，必须系统先加载应用定义，每个wKey最后使用应用定义和通用定义替代缺省定义
-                var enumo = Database.Enum.Where(e.And(a => a.app == iapp)).ToList();
-                if (enumo == null || enumo.Count == 0)
+                var list = Database.Enum.Where(exp.And(a => a.app == iapp)).ToList();
+                if (list == null || list.Count == 0)
                 {
-                    enumo = Database.Enum.Where(e.And(a => string.IsNullOrEmpty(a.app))).ToList();
-                    if (enumo == null || enumo.Count == 0)
+                    list = Database.Enum.Where(exp.And(a => string.IsNullOrEmpty(a.app))).ToList();
+                    if (list == null || list.Count == 0)
                     {
-                        enumo = Database.Enum.Where(e.And(a => string.IsNullOrEmpty(a.app) == false)).ToList();
+                        list = Database.Enum.Where(exp.And(a => string.IsNullOrEmpty(a.app) == false)).ToList();
                     }
                 }
-                var list = new List<object>();
-                foreach (Models.Enum enumr in enumo.OrderBy(a => a.sort))
+                var rows = new List<object>();
+                foreach (Models.Enum row in list.OrderBy(a => a.sort))
                 {
-                    list.Add(new { enumr.app, enumr.key, enumr.label, enumr.description, enumr.sort });
+                    rows.Add(new { row.app, row.key, row.label, row.description, row.sort });
                 }
-                return Json(new ApiResult<object>() { success = true, message = "success", data = list });
+                return Json(new ApiResult<object>() { success = true, message = "success", data = rows });
             }
             return Json(Result);
         }
@@ -666,21 +666,21 @@ namespace WebSite.Controllers
                     organs = organs.Where(o => o.parent == parent);
                 }
             }
-            var list1 = organs.ToList();
-            if (list1.Count > 0 && string.IsNullOrEmpty(sid) == false)
+            var organList = organs.ToList();
+            if (organList.Count > 0 && string.IsNullOrEmpty(sid) == false)
             {//指定账号时查询账号有权限的数据
-                var organKeys1 = (from o in list1 select o.id).ToArray();
-                organKeys.AddRange((from o in Database.Permission where o.sid == sid && organKeys1.Contains(o.organ) && o.wkey == wkey.wkey && o.state > 0 select o.organ).Distinct().ToArray());
-                if (organKeys.Count < list1.Count)
+                var organIds = (from o in organList select o.id).ToArray();
+                organKeys.AddRange((from o in Database.Permission where o.sid == sid && organIds.Contains(o.organ) && o.wkey == wkey.wkey && o.state > 0 select o.organ).Distinct().ToArray());
+                if (organKeys.Count < organList.Count)
                 {
-                    organKeys.AddRange((from o in Database.OrganRole where o.sid == sid && organKeys1.Contains(o.organ) && o.wkey == wkey.wkey select o.organ).Distinct().ToArray());
+                    organKeys.AddRange((from o in Database.OrganRole where o.sid == sid && organIds.Contains(o.organ) && o.wkey == wkey.wkey select o.organ).Distinct().ToArray());
                 }
-                if (organKeys.Distinct().Count() < list1.Count)
+                if (organKeys.Distinct().Count() < organList.Count)
                 {
                     organKeys.Add((from o in Database.Account where o.sid == sid && o.wkey == wkey.wkey select o.department).FirstOrDefault());
                 }
             }
-            foreach (Models.Organ row in list1)
+            foreach (Models.Organ row in organList)
             {
                 if (string.IsNullOrEmpty(sid) || organKeys.Where(o => o == row.id).Count() > 0)
                 {
@@ -739,84 +739,84 @@ namespace WebSite.Controllers
                 else
                 {
                     var data = new Dictionary<string, TemplateData>();
-                    var edata = contents.SplitBy("@@@");
-                    for (var i = 0; i < edata.Length; i++)
+                    var keywords = contents.SplitBy("@@@");
+                    for (var i = 0; i < keywords.Length; i++)
                     {
-                        var vs = edata[i].SplitBy("@@");
-                        if (vs.Length == 1)
+                        var words = keywords[i].SplitBy("@@");
+                        if (words.Length == 1)
                         {
-                            data.Add("keyword" + (i + 1).ToString(), new TemplateData(vs[0], "#111111"));
+                            data.Add("keyword" + (i + 1).ToString(), new TemplateData(words[0], "#111111"));
                         }
-                        else if (vs.Length == 2)
+                        else if (words.Length == 2)
                         {
-                            if (vs[1].Length == 7 && vs[1][0] == '#')
+                            if (words[1].Length == 7 && words[1][0] == '#')
                             {
-                                data.Add("keyword" + (i + 1).ToString(), new TemplateData(vs[0], vs[1]));
+                                data.Add("keyword" + (i + 1).ToString(), new TemplateData(words[0], words[1]));
                             }
-                            else if (vs[1].Length == 6)
+                            else if (words[1].Length == 6)
                             {
-                                data.Add("keyword" + (i + 1).ToString(), new TemplateData(vs[0], "#" + vs[1]));
+                                data.Add("keyword" + (i + 1).ToString(), new TemplateData(words[0], "#" + words[1]));
                             }
                             else
                             {
-                                data.Add("keyword" + (i + 1).ToString(), new TemplateData(vs[0], "#111111"));
+                                data.Add("keyword" + (i + 1).ToString(), new TemplateData(words[0], "#111111"));
                             }
                         }
                     }
                     if (string.IsNullOrEmpty(first) == false)
                     {
-                        string[] vRlt = first.SplitBy("@@");
-                        if (vRlt.Length == 1)
+                        string[] first_list = first.SplitBy("@@");
+                        if (first_list.Length == 1)
                         {
-                            data.Add("first", new TemplateData(vRlt[0], "#111111"));
+                            data.Add("first", new TemplateData(first_list[0], "#111111"));
                         }
-                        else if (vRlt.Length == 2)
+                        else if (first_list.Length == 2)
                         {
-                            if (vRlt[1].Length == 7 && vRlt[1][0] == '#')
+                            if (first_list[1].Length == 7 && first_list[1][0] == '#')
                             {
-                                data.Add("first", new TemplateData(vRlt[0], vRlt[1]));
+                                data.Add("first", new TemplateData(first_list[0], first_list[1]));
                             }
-                            else if (vRlt[1].Length == 6)
+                            else if (first_list[1].Length == 6)
                             {
-                                data.Add("first", new TemplateData(vRlt[0], "#" + vRlt[1]));
+                                data.Add("first", new TemplateData(first_list[0], "#" + first_list[1]));
                             }
                             else
                             {
-                                data.Add("first", new TemplateData(vRlt[0], "#111111"));
+                                data.Add("first", new TemplateData(first_list[0], "#111111"));
                             }
                         }
-                        first = vRlt[0];
+                        first = first_list[0];
                     }
                     if (string.IsNullOrEmpty(remark) == false)
                     {
-                        string[] vRlt = remark.SplitBy("@@");
-                        if (vRlt.Length == 1)
+                        string[] remark_list = remark.SplitBy("@@");
+                        if (remark_list.Length == 1)
                         {
-                            data.Add("remark", new TemplateData(vRlt[0], "#999999"));
+                            data.Add("remark", new TemplateData(remark_list[0], "#999999"));
                         }
-                        else if (vRlt.Length == 2)
+                        else if (remark_list.Length == 2)
                         {
-                            if (vRlt[1].Length == 7 && vRlt[1][0] == '#')
+                            if (remark_list[1].Length == 7 && remark_list[1][0] == '#')
                             {
-                                data.Add("remark", new TemplateData(vRlt[0], vRlt[1]));
+                                data.Add("remark", new TemplateData(remark_list[0], remark_list[1]));
                             }
-                            else if (vRlt[1].Length == 6)
+                            else if (remark_list[1].Length == 6)
                             {
-                                data.Add("remark", new TemplateData(vRlt[0], "#" + vRlt[1]));
+                                data.Add("remark", new TemplateData(remark_list[0], "#" + remark_list[1]));
                             }
                             else
                             {
-                                data.Add("remark", new TemplateData(vRlt[0], "#999999"));
+                                data.Add("remark", new TemplateData(remark_list[0], "#999999"));
                             }
                         }
-                        remark = vRlt[0];
+                        remark = remark_list[0];
                     }
                     ApiResult<string> apiR = Welnonex.OpenApi.Wx.GetAccessToken(AppId, AppSecret);
                     if (apiR.success)
                     {
                         try
                         {
-                            var temp = Welnonex.Serialization.Json.ToString(new
+                            var postData = Welnonex.Serialization.Json.ToString(new
                             {
                                 touser = account.wxopenid,
                                 template_id = template,
@@ -824,7 +824,7 @@ namespace WebSite.Controllers
                                 url = url,
                                 data = data
                             });
-                            var wxrlt = Welnonex.XServer.Common.PostResponseString("https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + apiR.data, temp);
+                            var wxrlt = Welnonex.XServer.Common.PostResponseString("https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + apiR.data, postData);
                             if (string.IsNullOrEmpty(wxrlt) == false)
                             {
                                 var wxrltobj = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(wxrlt);

@@ -180,6 +180,7 @@ namespace prirovia.Tests
                     db.Organ.Add(new Models.Organ { key = Guid.NewGuid().ToString("N"), wkey = T, id = "o1", name = "研发部", parent = "", state = 1 });
                     db.Organ.Add(new Models.Organ { key = Guid.NewGuid().ToString("N"), wkey = T, id = "o2", name = "前端组", parent = "o1", state = 1 });
                     db.Account.Add(new Models.Account { id = Guid.NewGuid().ToString("N"), wkey = T, sid = "s9staff", account = "staff9", name = "员工", department = "o2", state = 1 });
+                    db.Permission.Add(new Models.Permission { id = Guid.NewGuid().ToString("N"), wkey = T, sid = db.Account.Single(a => a.wkey == T && a.account == "admin").sid, organ = "o1", code = "Organ_Edit", state = 1 });
                     db.SaveChanges();
                 }
             }
@@ -194,6 +195,8 @@ namespace prirovia.Tests
             Assert.Equal("s9staff", (string)users.Single()["sid"]);
             var perm = await AppFixture.Post(admin, "/ajax/permission", new { code = "System_Account|Nothing_Here" });
             Assert.True((bool)perm["success"] && (bool)perm["System_Account"] && !(bool)perm["Nothing_Here"]);
+            var organPerm = await AppFixture.Post(admin, "/ajax/permission", new { code = "Organ_Edit", organ = "o1" });
+            Assert.True((bool)organPerm["Organ_Edit"] && !(bool)(await AppFixture.Post(admin, "/ajax/permission", new { code = "Organ_Edit", organ = "o2" }))["Organ_Edit"]);
         }
 
         [Fact]

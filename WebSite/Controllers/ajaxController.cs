@@ -92,7 +92,7 @@ namespace WebSite.Controllers
             {
                 for (var i = 0; i < codes.Length; i++)
                 {
-                    var success = Models.Permission.ForOrgan(wkey.wkey, _sid, codes[i], db);
+                    var success = Models.Permission.ForOrgan(wkey.wkey, _sid, organ, codes[i], db);
                     json.Add(codes[i], success);
                     if (i == 0)
                     {

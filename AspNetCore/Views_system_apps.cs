@@ -10,10 +10,6 @@ namespace AspNetCore
     using global::System.Collections.Generic;
     using global::System.Linq;
     using global::System.Threading;
-    using global::System.Threading.Tasks;
-    using global::Microsoft.AspNetCore.Mvc;
-    using global::Microsoft.AspNetCore.Mvc.Rendering;
-    using global::Microsoft.AspNetCore.Mvc.ViewFeatures;
 
     #line default
     #line hidden

@@ -72,7 +72,7 @@ using Newtonsoft.Json;
                     inputValue: row.label
  ");
             // $.getJSON runs the callback only when the request succeeds, so a failed request
-            // shows no message. The list reloads either way. For the 'app' and 'organ' keys, the
+            // shows no message. The list reloads on any answer. For the 'app' and 'organ' keys, the
             // stored 'menu' entry in sessionStorage is removed before Reload, so the menu is not
             // rebuilt from that copy.
             WriteLiteral(@"               }).then(({ value }) => {

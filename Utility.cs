@@ -343,11 +343,11 @@ public class Utility
     {
         double radian = Math.PI * angle / 180;
 
-        float cosine = (float)Math.Abs(Math.Sin(radian));
-        float sine = (float)Math.Abs(Math.Cos(radian));
+        float sine = (float)Math.Abs(Math.Sin(radian));
+        float cosine = (float)Math.Abs(Math.Cos(radian));
 
-        var dstWidth = (int)(bitmap.Width * sine + bitmap.Height * cosine);
-        var dstHeight = (int)(bitmap.Width * cosine + bitmap.Height * sine);
+        var dstWidth = (int)(bitmap.Width * cosine + bitmap.Height * sine);
+        var dstHeight = (int)(bitmap.Width * sine + bitmap.Height * cosine);
 
         var rotated = new SKBitmap(dstWidth, dstHeight, false);
         var midw = dstWidth / 2;
@@ -358,8 +358,8 @@ public class Utility
             for (int y = 0; y < bitmap.Height; y++)
             {
                 //计算旋转后的坐标
-                int dstX = (int)((x - bitmap.Width / 2) * sine - (y - bitmap.Height / 2) * cosine + midw);
-                int dstY = (int)((x - bitmap.Width / 2) * cosine + (y - bitmap.Height / 2) * sine + midh);
+                int dstX = (int)((x - bitmap.Width / 2) * cosine - (y - bitmap.Height / 2) * sine + midw);
+                int dstY = (int)((x - bitmap.Width / 2) * sine + (y - bitmap.Height / 2) * cosine + midh);
 
                 //判断旋转后的图形是否有效
                 if (dstX >= 0 && dstX < rotated.Width && dstY >= 0 && dstY < rotated.Height)

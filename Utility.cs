@@ -209,15 +209,15 @@ public class Utility
     {
         string[] VcodeStr = "2,3,4,5,6,7,8,9,a,b,c,d,e,f,g,h,i,j,k,m,n,p,q,r,s,t,u,v,w,x,y,z,A,B,C,D,E,F,G,H,I,J,K,L,M,N,P,P,Q,R,S,T,U,V,W,X,Y,Z".Split(',');
         string VNum = "";
-        int temp = -1;
+        int lastIndex = -1;
         for (int i = 1; i < VcodeNum + 1; i++)
         {
             int t = System.Security.Cryptography.RandomNumberGenerator.GetInt32(VcodeStr.Length);
-            if (temp != -1 && temp == t)
+            if (lastIndex != -1 && lastIndex == t)
             {
                 return VerifyCode(VcodeNum);
             }
-            temp = t;
+            lastIndex = t;
             VNum += VcodeStr[t];
         }
         return VNum;
@@ -226,8 +226,7 @@ public class Utility
     {
         int GetFontSize(int imageWidth, int captchCodeCount)
         {
-            int fontSize = Convert.ToInt32(imageWidth / captchCodeCount);
-            return fontSize;
+            return imageWidth / captchCodeCount;
         }
 
         var Colors = new SKColor[]
@@ -262,7 +261,7 @@ public class Utility
          SKFontStyleWeight.SemiBold,
          SKFontStyleWidth.ExtraCondensed,
          SKFontStyleSlant.Upright);
-            paint.Typeface = typeface; ;
+            paint.Typeface = typeface;
             //颜色
             paint.Color = Colors[rand.Next(0, Colors.Length)];
 

@@ -188,7 +188,7 @@ namespace Models
                     db.SaveChanges();
                 return NewAccount.sid;
             }
-            return ""; ;
+            return "";
         }
 
 		/// <summary>

@@ -184,32 +184,32 @@ namespace Models
         /// </summary>
         private static string GetNodeMakers(FlowNode node)
         {
-            string str = "";
+            string makers = "";
             if (node.mode == "appoint")
             {
-                str = node.staff;
+                makers = node.staff;
             }
             else if (node.mode == "director")
             {
-                str = "";
+                makers = "";
             }
             else if (node.mode == "select")
             {
                 //列表选择
-                str = "";
+                makers = "";
             }
             else if (node.mode == "self")
             {
                 //发起者
-                str = "";
+                makers = "";
             }
             else if (node.mode == "role")
             {
                 //角色
-                var tmp = new String[0];
-                str = string.Join(",", tmp);
+                var roleMakers = new String[0];
+                makers = string.Join(",", roleMakers);
             }
-            return str;
+            return makers;
         }
 
         /// <summary>

@@ -64,13 +64,13 @@ namespace Models
         {
             // Tracks whether this method owns the context. Only then does it save; otherwise the
             // caller must call SaveChanges.
-            var f = false;
+            var isNew = false;
             if (db == null)
             {
-                f = true;
+                isNew = true;
                 db = new MyContext();
             }
-            using var own = f ? db : null;
+            using var own = isNew ? db : null;
             // A role is identified by tenant and code. An existing one is returned as is, and its
             // name, type and permission are not updated.
             var m = db.Roles.Where(a => a.wkey == wkey && a.code == code).FirstOrDefault();
@@ -92,7 +92,7 @@ namespace Models
                 m.permission = permission;
                 db.Add(m);
             }
-            if (f)
+            if (isNew)
             {
                 db.SaveChanges();
             }

@@ -114,7 +114,7 @@ public class Import
     }
 
     /// <summary>
-    /// 插入数据，已经该表数据则清理掉原表
+    /// 插入数据，该表原有数据已由Clear清理
     /// </summary>
     public void Insert<T>(Models.MyContext db) where T : class
     {

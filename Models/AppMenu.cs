@@ -56,7 +56,7 @@ namespace Models
         public string mini_link {get;set;}
 
         /// <summary>
-        /// 小程序链接：未设置mini_link时沿用菜单本身
+        /// 小程序链接：沿用菜单本身，不论是否设置mini_link
         /// </summary>
         public AppMenu miniFrom(string host)
         {

@@ -209,15 +209,15 @@ public class Utility
     {
         string[] VcodeStr = "2,3,4,5,6,7,8,9,a,b,c,d,e,f,g,h,i,j,k,m,n,p,q,r,s,t,u,v,w,x,y,z,A,B,C,D,E,F,G,H,I,J,K,L,M,N,P,P,Q,R,S,T,U,V,W,X,Y,Z".Split(',');
         string VNum = "";
-        int temp = -1;
+        int lastIndex = -1;
         for (int i = 1; i < VcodeNum + 1; i++)
         {
             int t = System.Security.Cryptography.RandomNumberGenerator.GetInt32(VcodeStr.Length);
-            if (temp != -1 && temp == t)
+            if (lastIndex != -1 && lastIndex == t)
             {
                 return VerifyCode(VcodeNum);
             }
-            temp = t;
+            lastIndex = t;
             VNum += VcodeStr[t];
         }
         return VNum;
@@ -226,8 +226,7 @@ public class Utility
     {
         int GetFontSize(int imageWidth, int captchCodeCount)
         {
-            int fontSize = Convert.ToInt32(imageWidth / captchCodeCount);
-            return fontSize;
+            return imageWidth / captchCodeCount;
         }
 
         var Colors = new SKColor[]
@@ -262,7 +261,7 @@ public class Utility
          SKFontStyleWeight.SemiBold,
          SKFontStyleWidth.ExtraCondensed,
          SKFontStyleSlant.Upright);
-            paint.Typeface = typeface; ;
+            paint.Typeface = typeface;
             //颜色
             paint.Color = Colors[rand.Next(0, Colors.Length)];
 
@@ -343,11 +342,11 @@ public class Utility
     {
         double radian = Math.PI * angle / 180;
 
-        float cosine = (float)Math.Abs(Math.Sin(radian));
-        float sine = (float)Math.Abs(Math.Cos(radian));
+        float sine = (float)Math.Abs(Math.Sin(radian));
+        float cosine = (float)Math.Abs(Math.Cos(radian));
 
-        var dstWidth = (int)(bitmap.Width * sine + bitmap.Height * cosine);
-        var dstHeight = (int)(bitmap.Width * cosine + bitmap.Height * sine);
+        var dstWidth = (int)(bitmap.Width * cosine + bitmap.Height * sine);
+        var dstHeight = (int)(bitmap.Width * sine + bitmap.Height * cosine);
 
         var rotated = new SKBitmap(dstWidth, dstHeight, false);
         var midw = dstWidth / 2;
@@ -358,8 +357,8 @@ public class Utility
             for (int y = 0; y < bitmap.Height; y++)
             {
                 //计算旋转后的坐标
-                int dstX = (int)((x - bitmap.Width / 2) * sine - (y - bitmap.Height / 2) * cosine + midw);
-                int dstY = (int)((x - bitmap.Width / 2) * cosine + (y - bitmap.Height / 2) * sine + midh);
+                int dstX = (int)((x - bitmap.Width / 2) * cosine - (y - bitmap.Height / 2) * sine + midw);
+                int dstY = (int)((x - bitmap.Width / 2) * sine + (y - bitmap.Height / 2) * cosine + midh);
 
                 //判断旋转后的图形是否有效
                 if (dstX >= 0 && dstX < rotated.Width && dstY >= 0 && dstY < rotated.Height)

@@ -432,11 +432,11 @@ namespace WebSite.Controllers
             var mobile = PostRequest("mobile", "").ToLower() == "true";
             var groupmenu = Models.Setting.Get(wkey.wkey, "GroupMenu") != "false";
             var cmenus = Models.Setting.Get(wkey.wkey, "ControlMenus", db).ToLower().SplitBy();
-            var account = db.Account.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).FirstOrDefault();
+            var role = db.Account.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).FirstOrDefault();
             var roles = db.OrganRole.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).ToList();
-            if (!string.IsNullOrEmpty(account))
+            if (!string.IsNullOrEmpty(role))
             {
-                roles.Add(account);
+                roles.Add(role);
             }
             var codes = StringUtil.Join(db.Roles.Where(a => a.wkey == wkey.wkey && roles.Contains(a.code)).Select(a => a.permission).ToArray()).SplitBy(",").Distinct().ToArray();
             var appkeys = codes.Length < 1 ? new List<string>() : db.Permission.Where(a => a.wkey == wkey.wkey && a.state == 1 && a.sid == _sid).Select(a => a.code).AsEnumerable().Concat(codes).Distinct().ToList();
@@ -505,33 +505,32 @@ namespace WebSite.Controllers
                                 {
                                     submenu.link = submenu.mobi_link;
                                 }
-                                var itmp = new Models.AppMenu[1];
+                                Models.AppMenu linkMenu;
                                 if (miniapp == "auto" && !mobile && !string.IsNullOrEmpty(submenu.mini_link))
                                 {
-                                    itmp[0] = submenu;
+                                    linkMenu = submenu;
                                 }
                                 else
                                 {
-                                    itmp[0] = submenu.miniFrom(host);
+                                    linkMenu = submenu.miniFrom(host);
                                 }
-                                var ilnk = itmp[0];
-                                var iten = new
+                                var item = new
                                 {
                                     name = submenu.name,
                                     icon = string.IsNullOrEmpty(submenu.icon) ? "none" : submenu.icon.IndexOf("//") < 0 ? host + submenu.icon : submenu.icon,
-                                    link = string.IsNullOrEmpty(submenu.link) || submenu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(submenu.appto) ? app.app : submenu.appto) + ilnk.link : ilnk.link
+                                    link = string.IsNullOrEmpty(submenu.link) || submenu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(submenu.appto) ? app.app : submenu.appto) + linkMenu.link : linkMenu.link
                                 };
                                 if (cmenus.Contains(submenu.code.ToLower()) || cmenus.Contains(menu.code.ToLower()))
                                 {
-                                    controlmenu.Add(iten);
+                                    controlmenu.Add(item);
                                 }
                                 else
                                 {
-                                    subchildren.Add(iten);
+                                    subchildren.Add(item);
                                 }
                                 if (!group)
                                 {
-                                    datasource.Add(iten);
+                                    datasource.Add(item);
                                 }
                             }
                             if (subchildren.Count > 0)
@@ -540,21 +539,20 @@ namespace WebSite.Controllers
                                 {
                                     menu.link = menu.mobi_link;
                                 }
-                                var itmp1 = new Models.AppMenu[1];
+                                Models.AppMenu linkMenu;
                                 if (miniapp == "auto" && !mobile && !string.IsNullOrEmpty(menu.mini_link))
                                 {
-                                    itmp1[0] = menu;
+                                    linkMenu = menu;
                                 }
                                 else
                                 {
-                                    itmp1[0] = menu.miniFrom(host);
+                                    linkMenu = menu.miniFrom(host);
                                 }
-                                var ilnk = itmp1[0];
                                 children.Add(new
                                 {
                                     name = menu.name,
                                     icon = string.IsNullOrEmpty(menu.icon) ? "/svg/app.svg" : menu.icon.IndexOf("//") < 0 ? host + menu.icon : menu.icon,
-                                    link = string.IsNullOrEmpty(menu.link) || menu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(menu.appto) ? app.app : menu.appto) + ilnk.link : ilnk.link,
+                                    link = string.IsNullOrEmpty(menu.link) || menu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(menu.appto) ? app.app : menu.appto) + linkMenu.link : linkMenu.link,
                                     children = subchildren
                                 });
                             }
@@ -565,22 +563,21 @@ namespace WebSite.Controllers
                             {
                                 menu.link = menu.mobi_link;
                             }
-                            var itmp2 = new Models.AppMenu[1];
+                            Models.AppMenu linkMenu;
                             if (miniapp == "auto" && !mobile && !string.IsNullOrEmpty(menu.mini_link))
                             {
-                                itmp2[0] = menu;
+                                linkMenu = menu;
                             }
                             else
                             {
-                                itmp2[0] = menu.miniFrom(host);
+                                linkMenu = menu.miniFrom(host);
                             }
-                            var ilnk = itmp2[0];
                             children.Add(new
                             {
                                 name = menu.name,
                                 bgc = menu.mobi_bgc,
                                 icon = string.IsNullOrEmpty(menu.icon) ? "/svg/app.svg" : menu.icon.IndexOf("//") < 0 ? host + menu.icon : menu.icon,
-                                link = string.IsNullOrEmpty(menu.link) || menu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(menu.appto) ? app.app : menu.appto) + ilnk.link : ilnk.link
+                                link = string.IsNullOrEmpty(menu.link) || menu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(menu.appto) ? app.app : menu.appto) + linkMenu.link : linkMenu.link
                             });
                         }
                     }

@@ -310,11 +310,11 @@ namespace WebSite.Controllers
             var param = new List<KeyValuePair<string, string>>();
             if (path.IndexOf('?') > 0)
             {
-                var lsm = path.Substring(path.IndexOf('?') + 1).SplitBy("&");
+                var pairs = path.Substring(path.IndexOf('?') + 1).SplitBy("&");
                 path = path.Substring(0, path.IndexOf('?'));
-                foreach (var llc in lsm)
+                foreach (var pairText in pairs)
                 {
-                    var pair = llc.SplitBy("=");
+                    var pair = pairText.SplitBy("=");
                     param.Add(new KeyValuePair<string, string>(pair[0], pair[1]));
                 }
             }
@@ -328,10 +328,10 @@ namespace WebSite.Controllers
             var back = GetRequest("back", "");
             var host = string.IsNullOrEmpty(appinfo.host) ? "https://" + UrlDomain + "/" + appinfo.app : appinfo.host;
             var keystr = Models.Setting.Get(wkey.wkey, "Token", "", db);
-            var acount = db.Account.Where(o => o.sid == _sid && o.wkey == wkey.wkey).AsEnumerable().FirstOrDefault();
+            var account = db.Account.Where(o => o.sid == _sid && o.wkey == wkey.wkey).AsEnumerable().FirstOrDefault();
             param.Add(new KeyValuePair<string, string>("ehost", UrlDomain));
-            param.Add(new KeyValuePair<string, string>("wsession", acount.sessionkey));
-            param.Add(new KeyValuePair<string, string>("xsession", acount.GenTicket(appinfo.app, Encryptor.Md5Encryptor16(appinfo.app + ":" + keystr).ToLower(), 3600).ToString()));
+            param.Add(new KeyValuePair<string, string>("wsession", account.sessionkey));
+            param.Add(new KeyValuePair<string, string>("xsession", account.GenTicket(appinfo.app, Encryptor.Md5Encryptor16(appinfo.app + ":" + keystr).ToLower(), 3600).ToString()));
             var url = Welnonex.XServer.Common.CreateUrl(true, app, host, "/" + path, param.ToArray());
             //back 带着会话参数打开，只能是本站或该应用自己的地址
             if (!string.IsNullOrEmpty(back) && Uri.TryCreate(new Uri(Request.Scheme + "://" + Request.Host), back, out var backuri) && (backuri.Host == UrlDomain || (Uri.TryCreate(host.Contains("://") ? host : "http://" + host.TrimStart('/'), UriKind.Absolute, out var apphost) && apphost.Host == backuri.Host)))
@@ -683,8 +683,8 @@ namespace WebSite.Controllers
                 var account = db.Account.Where(a => a.wkey == wkey.wkey && a.sid == _sid).AsEnumerable().FirstOrDefault();
                 if (account != null)
                 {
-                    var waterMakr = account.name + account.account;
-                    return base.Json(new { success = true, message = "data:image/png;base64," + System.Convert.ToBase64String(Utility.GenerateWaterMark(waterMakr)) });
+                    var waterMark = account.name + account.account;
+                    return base.Json(new { success = true, message = "data:image/png;base64," + System.Convert.ToBase64String(Utility.GenerateWaterMark(waterMark)) });
                 }
             }
             catch

@@ -752,9 +752,9 @@ namespace WebSite.Controllers
                 {
                     accessdomain = "https://" + domain;
                 }
-                var fmf = this.Request.Form.Files[0];
-                var b = Welnonex.Convert.ToBytes(fmf.OpenReadStream());
-                var ext = fmf.FileName.LastIndexOf('.') < 0 ? "" : fmf.FileName.Substring(fmf.FileName.LastIndexOf('.')).ToLower();
+                var formFile = this.Request.Form.Files[0];
+                var bytes = Welnonex.Convert.ToBytes(formFile.OpenReadStream());
+                var ext = formFile.FileName.LastIndexOf('.') < 0 ? "" : formFile.FileName.Substring(formFile.FileName.LastIndexOf('.')).ToLower();
                 var path = folder + "/" + DateTools.GetNow().ToString("yyyyMMdd") + "/" + StringUtil.CreateRndStrE(10) + ext;
                 if (storage == "local")
                 {
@@ -768,7 +768,7 @@ namespace WebSite.Controllers
                         }
                         using (var fs = new System.IO.FileStream(file, System.IO.FileMode.CreateNew))
                         {
-                            fs.Write(b, 0, b.Length);
+                            fs.Write(bytes, 0, bytes.Length);
                             result.success = true;
                         }
                     }
@@ -783,7 +783,7 @@ namespace WebSite.Controllers
                     if (ali.isUsing)
                     {
                         string msg;
-                        result.success = ali.writeFile("/" + path, b, out msg);
+                        result.success = ali.writeFile("/" + path, bytes, out msg);
                         result.message = msg;
                     }
                     else
@@ -797,7 +797,7 @@ namespace WebSite.Controllers
                     if (qcl.isUsing)
                     {
                         string msg;
-                        result.success = qcl.writeFile("/" + path, b, out msg);
+                        result.success = qcl.writeFile("/" + path, bytes, out msg);
                         result.message = msg;
                     }
                     else
@@ -811,8 +811,8 @@ namespace WebSite.Controllers
                     {
                         success = true,
                         message = "SUCCESS",
-                        name = fmf.FileName,
-                        size = fmf.Length.ToString(),
+                        name = formFile.FileName,
+                        size = formFile.Length.ToString(),
                         type = ext,
                         path = "/" + path,
                         url = accessdomain + "/" + path
@@ -834,7 +834,7 @@ namespace WebSite.Controllers
             var code = urls.Length > 2 ? urls[2] : "";
             var keystr = Models.Setting.Get(wkey.wkey, "Token", "", db);
             var topath = Request.Path.Value.Replace("/transfer/" + uid + "/" + code, "").TrimEnd('/');
-            var teskey = Encryptor.Md5Encryptor16(uid + topath + keystr).ToLower();
+            var sign = Encryptor.Md5Encryptor16(uid + topath + keystr).ToLower();
             if (string.IsNullOrEmpty(uid))
             {
                 errorTitle = "缺少“uid”参数";
@@ -845,7 +845,7 @@ namespace WebSite.Controllers
                 errorTitle = "缺少“code”参数";
                 return ErrorMsg("格式：transfer/{uid}/{code}/{path1}/{path2}/{path3}");
             }
-            if (string.IsNullOrEmpty(keystr) || code.ToLower() != teskey)
+            if (string.IsNullOrEmpty(keystr) || code.ToLower() != sign)
             {
                 Welnonex.Log.Loger.Error("授权验证失败:" + topath);
                 var organ = Models.Setting.Get(wkey.wkey, "OrganName", "", db);
@@ -901,9 +901,9 @@ namespace WebSite.Controllers
                 errorTitle = "ConsoleUrl参数未配置";
                 return ErrorMsg("ConsoleUrl参数未配置，请到系统设置中设置");
             }
-            var facceptUrl = consoleUrl + "/api/xsession?key=" + stoken;
+            var checkUrl = consoleUrl + "/api/xsession?key=" + stoken;
             var topath = Request.Path.Value.Replace("/console/", "/").TrimEnd('/');
-            var tresult = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(Welnonex.XServer.Common.GetResponseString(facceptUrl));
+            var tresult = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(Welnonex.XServer.Common.GetResponseString(checkUrl));
             if (tresult.success == "True")
             {
                 var sid = tresult.sid.ToString();

@@ -17,7 +17,7 @@ namespace WebSite.Controllers
         protected string platformId = "";
         public override void OnActionExecuting(ActionExecutingContext filterContext)
         {
-            var msg = "oauth";
+            var mode = "oauth";
             var state = GetRequest("msg", "");
             var tos = Request.Path.Value.SplitBy("/");
             if(UserAgent.ToLower().Contains("dingtalk"))
@@ -39,7 +39,7 @@ namespace WebSite.Controllers
                     }
                     else
                     {
-                        msg = "bind";
+                        mode = "bind";
                         platformId = Encryptor.SM4DecryptECBFromHex(GetCookies(platform), Utility.SessionEncryptKey, true);
                         if(!string.IsNullOrEmpty(platformId))
                         {
@@ -79,7 +79,7 @@ namespace WebSite.Controllers
                 }
                 if (!string.IsNullOrEmpty(platformId))
                 {
-                    if(msg == "bind")
+                    if(mode == "bind")
                     {
                         filterContext.HttpContext.Response.Cookies.Append(platform, Encryptor.SM4EncryptECBToHex(platformId, Utility.SessionEncryptKey, true));
                         filterContext.Result = Json(new { success = true });

@@ -277,12 +277,12 @@ namespace WebSite.Controllers
             List<KeyValuePair<string, string>> pars = new List<KeyValuePair<string, string>>();
             if (link.IndexOf('?') > 0)
             {
-                var eh = link.Substring(link.IndexOf('?') + 1).SplitBy("&");
+                var pairs = link.Substring(link.IndexOf('?') + 1).SplitBy("&");
                 link = link.Substring(0, link.IndexOf('?'));
-                foreach (var q in eh)
+                foreach (var pairText in pairs)
                 {
-                    var w = q.SplitBy("=");
-                    pars.Add(new KeyValuePair<string, string>(w[0], w[1]));
+                    var pair = pairText.SplitBy("=");
+                    pars.Add(new KeyValuePair<string, string>(pair[0], pair[1]));
                 }
 
             }
@@ -381,13 +381,13 @@ namespace WebSite.Controllers
         {
             List<object> apps = new List<object>();
             var role = db.Account.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).AsEnumerable().FirstOrDefault();
-            List<string> qq = new List<string>();
-            qq.AddRange(db.OrganRole.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).ToList());
+            List<string> roleList = new List<string>();
+            roleList.AddRange(db.OrganRole.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).ToList());
             if (!string.IsNullOrEmpty(role))
             {
-                qq.Add(role);
+                roleList.Add(role);
             }
-            var roles = qq.ToArray();
+            var roles = roleList.ToArray();
             var codes = StringUtil.Join(db.Roles.Where(a => a.wkey == wkey.wkey && roles.Contains(a.code)).Select(a => a.permission).ToArray()).SplitBy(",").Distinct().ToArray();
             codes = db.Permission.Where(a => a.wkey == wkey.wkey && a.state == 1 && a.sid == _sid).Select(a => a.code).AsEnumerable().Concat(codes).Distinct().ToArray();
             var authorities = codes.Length == 0 ? new List<string>() : db.Authority.Where(a => a.wkey == wkey.wkey && !string.IsNullOrEmpty(a.app) && codes.Contains(a.code))
@@ -455,47 +455,47 @@ namespace WebSite.Controllers
                     }
                 }
             }
-            List<object> sobj = new List<object>();
+            List<object> myMenu = new List<object>();
             if (this.wkey.oem == "flow")
             {
-                List<object> my = new List<object>();
-                my.Add(new { icon = "/svg/user.svg", name = "我的待办", link = "/flow/flows" });
+                List<object> doTask = new List<object>();
+                doTask.Add(new { icon = "/svg/user.svg", name = "我的待办", link = "/flow/flows" });
                 if (Permission.ForMenu(wkey.wkey, _sid, "System_Flow", codes, db))
                 {
-                    my.Add(new { icon = "/svg/flows.svg", name = "流程设计", link = "/flow/scheme" });
+                    doTask.Add(new { icon = "/svg/flows.svg", name = "流程设计", link = "/flow/scheme" });
                 }
-                sobj.Add(new { icon = "/svg/my.svg", name = "待办业务", menus = my });
+                myMenu.Add(new { icon = "/svg/my.svg", name = "待办业务", menus = doTask });
             }
-            List<object> var = new List<object>();
+            List<object> manageMenus = new List<object>();
             if (Permission.ForMenu(wkey.wkey, _sid, "System_Setting", codes, db))
             {
-                var.Add(new { icon = "/svg/system.svg", name = "系统设置", link = "/system/setting" });
+                manageMenus.Add(new { icon = "/svg/system.svg", name = "系统设置", link = "/system/setting" });
             }
             if (Permission.ForMenu(wkey.wkey, _sid, "System_Enums", codes, db))
             {
-                var.Add(new { icon = "/svg/data.svg", name = "基础数据", link = "/system/enums" });
+                manageMenus.Add(new { icon = "/svg/data.svg", name = "基础数据", link = "/system/enums" });
             }
             if (this.wkey.organ != 1 && Permission.ForMenu(wkey.wkey, _sid, "System_Organs", codes, db))
             {
-                var.Add(new { icon = "/svg/organ.svg", name = "组织机构", link = "/system/organs" });
+                manageMenus.Add(new { icon = "/svg/organ.svg", name = "组织机构", link = "/system/organs" });
             }
             if (Permission.ForMenu(wkey.wkey, _sid, "System_Account", codes, db))
             {
-                var.Add(new { icon = "/svg/users.svg", name = "用户账号", link = "/system/account" });
+                manageMenus.Add(new { icon = "/svg/users.svg", name = "用户账号", link = "/system/account" });
             }
             if (Permission.ForMenu(wkey.wkey, _sid, "System_Apps", codes, db))
             {
-                var.Add(new { icon = "/svg/apps.svg", name = "应用管理", link = "/system/apps" });
+                manageMenus.Add(new { icon = "/svg/apps.svg", name = "应用管理", link = "/system/apps" });
             }
-            if (var.Count > 0)
+            if (manageMenus.Count > 0)
             {
-                sobj.Add(new { icon = "/svg/setting.svg", name = "管理中心", menus = var });
+                myMenu.Add(new { icon = "/svg/setting.svg", name = "管理中心", menus = manageMenus });
             }
-            List<object> vvv = new List<object>();
-            vvv.Add(new { icon = "/svg/user.svg", name = "个人档案", link = "/xcenter/profile" });
-            vvv.Add(new { icon = "/svg/lock.svg", name = "密码修改", link = "/xcenter/passwd" });
-            sobj.Add(new { icon = "/svg/my.svg", name = "用户中心", menus = vvv });
-            apps.Add(new { name = "系统", menus = sobj });
+            List<object> userMenu = new List<object>();
+            userMenu.Add(new { icon = "/svg/user.svg", name = "个人档案", link = "/xcenter/profile" });
+            userMenu.Add(new { icon = "/svg/lock.svg", name = "密码修改", link = "/xcenter/passwd" });
+            myMenu.Add(new { icon = "/svg/my.svg", name = "用户中心", menus = userMenu });
+            apps.Add(new { name = "系统", menus = myMenu });
             return Json(apps);
         }
         /// <summary>
@@ -629,7 +629,7 @@ namespace WebSite.Controllers
                 string truename = (string)json.truename.ToString();
                 string platform = (string)json.platform.ToString();
                 string platformId = (string)json.platformId.ToString();
-                bool isadmin = json.timeout.ToString().ToLower() == "true";
+                bool istimeout = json.timeout.ToString().ToLower() == "true";
                 var account = db.Account.Where(a => a.account == uid && a.wkey == wkey.wkey).OrderByDescending(o => o.create).AsEnumerable().FirstOrDefault();
                 if (account == null)
                 {

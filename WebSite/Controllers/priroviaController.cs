@@ -310,11 +310,11 @@ namespace WebSite.Controllers
             var param = new List<KeyValuePair<string, string>>();
             if (path.IndexOf('?') > 0)
             {
-                var lsm = path.Substring(path.IndexOf('?') + 1).SplitBy("&");
+                var pairs = path.Substring(path.IndexOf('?') + 1).SplitBy("&");
                 path = path.Substring(0, path.IndexOf('?'));
-                foreach (var llc in lsm)
+                foreach (var pairText in pairs)
                 {
-                    var pair = llc.SplitBy("=");
+                    var pair = pairText.SplitBy("=");
                     param.Add(new KeyValuePair<string, string>(pair[0], pair[1]));
                 }
             }
@@ -328,10 +328,10 @@ namespace WebSite.Controllers
             var back = GetRequest("back", "");
             var host = string.IsNullOrEmpty(appinfo.host) ? "https://" + UrlDomain + "/" + appinfo.app : appinfo.host;
             var keystr = Models.Setting.Get(wkey.wkey, "Token", "", db);
-            var acount = db.Account.Where(o => o.sid == _sid && o.wkey == wkey.wkey).AsEnumerable().FirstOrDefault();
+            var account = db.Account.Where(o => o.sid == _sid && o.wkey == wkey.wkey).AsEnumerable().FirstOrDefault();
             param.Add(new KeyValuePair<string, string>("ehost", UrlDomain));
-            param.Add(new KeyValuePair<string, string>("wsession", acount.sessionkey));
-            param.Add(new KeyValuePair<string, string>("xsession", acount.GenTicket(appinfo.app, Encryptor.Md5Encryptor16(appinfo.app + ":" + keystr).ToLower(), 3600).ToString()));
+            param.Add(new KeyValuePair<string, string>("wsession", account.sessionkey));
+            param.Add(new KeyValuePair<string, string>("xsession", account.GenTicket(appinfo.app, Encryptor.Md5Encryptor16(appinfo.app + ":" + keystr).ToLower(), 3600).ToString()));
             var url = Welnonex.XServer.Common.CreateUrl(true, app, host, "/" + path, param.ToArray());
             //back 带着会话参数打开，只能是本站或该应用自己的地址
             if (!string.IsNullOrEmpty(back) && Uri.TryCreate(new Uri(Request.Scheme + "://" + Request.Host), back, out var backuri) && (backuri.Host == UrlDomain || (Uri.TryCreate(host.Contains("://") ? host : "http://" + host.TrimStart('/'), UriKind.Absolute, out var apphost) && apphost.Host == backuri.Host)))
@@ -432,11 +432,11 @@ namespace WebSite.Controllers
             var mobile = PostRequest("mobile", "").ToLower() == "true";
             var groupmenu = Models.Setting.Get(wkey.wkey, "GroupMenu") != "false";
             var cmenus = Models.Setting.Get(wkey.wkey, "ControlMenus", db).ToLower().SplitBy();
-            var account = db.Account.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).FirstOrDefault();
+            var role = db.Account.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).FirstOrDefault();
             var roles = db.OrganRole.Where(a => a.wkey == wkey.wkey && a.sid == _sid).Select(a => a.role).ToList();
-            if (!string.IsNullOrEmpty(account))
+            if (!string.IsNullOrEmpty(role))
             {
-                roles.Add(account);
+                roles.Add(role);
             }
             var codes = StringUtil.Join(db.Roles.Where(a => a.wkey == wkey.wkey && roles.Contains(a.code)).Select(a => a.permission).ToArray()).SplitBy(",").Distinct().ToArray();
             var appkeys = codes.Length < 1 ? new List<string>() : db.Permission.Where(a => a.wkey == wkey.wkey && a.state == 1 && a.sid == _sid).Select(a => a.code).AsEnumerable().Concat(codes).Distinct().ToList();
@@ -505,33 +505,32 @@ namespace WebSite.Controllers
                                 {
                                     submenu.link = submenu.mobi_link;
                                 }
-                                var itmp = new Models.AppMenu[1];
+                                Models.AppMenu linkMenu;
                                 if (miniapp == "auto" && !mobile && !string.IsNullOrEmpty(submenu.mini_link))
                                 {
-                                    itmp[0] = submenu;
+                                    linkMenu = submenu;
                                 }
                                 else
                                 {
-                                    itmp[0] = submenu.miniFrom(host);
+                                    linkMenu = submenu.miniFrom(host);
                                 }
-                                var ilnk = itmp[0];
-                                var iten = new
+                                var item = new
                                 {
                                     name = submenu.name,
                                     icon = string.IsNullOrEmpty(submenu.icon) ? "none" : submenu.icon.IndexOf("//") < 0 ? host + submenu.icon : submenu.icon,
-                                    link = string.IsNullOrEmpty(submenu.link) || submenu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(submenu.appto) ? app.app : submenu.appto) + ilnk.link : ilnk.link
+                                    link = string.IsNullOrEmpty(submenu.link) || submenu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(submenu.appto) ? app.app : submenu.appto) + linkMenu.link : linkMenu.link
                                 };
                                 if (cmenus.Contains(submenu.code.ToLower()) || cmenus.Contains(menu.code.ToLower()))
                                 {
-                                    controlmenu.Add(iten);
+                                    controlmenu.Add(item);
                                 }
                                 else
                                 {
-                                    subchildren.Add(iten);
+                                    subchildren.Add(item);
                                 }
                                 if (!group)
                                 {
-                                    datasource.Add(iten);
+                                    datasource.Add(item);
                                 }
                             }
                             if (subchildren.Count > 0)
@@ -540,21 +539,20 @@ namespace WebSite.Controllers
                                 {
                                     menu.link = menu.mobi_link;
                                 }
-                                var itmp1 = new Models.AppMenu[1];
+                                Models.AppMenu linkMenu;
                                 if (miniapp == "auto" && !mobile && !string.IsNullOrEmpty(menu.mini_link))
                                 {
-                                    itmp1[0] = menu;
+                                    linkMenu = menu;
                                 }
                                 else
                                 {
-                                    itmp1[0] = menu.miniFrom(host);
+                                    linkMenu = menu.miniFrom(host);
                                 }
-                                var ilnk = itmp1[0];
                                 children.Add(new
                                 {
                                     name = menu.name,
                                     icon = string.IsNullOrEmpty(menu.icon) ? "/svg/app.svg" : menu.icon.IndexOf("//") < 0 ? host + menu.icon : menu.icon,
-                                    link = string.IsNullOrEmpty(menu.link) || menu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(menu.appto) ? app.app : menu.appto) + ilnk.link : ilnk.link,
+                                    link = string.IsNullOrEmpty(menu.link) || menu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(menu.appto) ? app.app : menu.appto) + linkMenu.link : linkMenu.link,
                                     children = subchildren
                                 });
                             }
@@ -565,22 +563,21 @@ namespace WebSite.Controllers
                             {
                                 menu.link = menu.mobi_link;
                             }
-                            var itmp2 = new Models.AppMenu[1];
+                            Models.AppMenu linkMenu;
                             if (miniapp == "auto" && !mobile && !string.IsNullOrEmpty(menu.mini_link))
                             {
-                                itmp2[0] = menu;
+                                linkMenu = menu;
                             }
                             else
                             {
-                                itmp2[0] = menu.miniFrom(host);
+                                linkMenu = menu.miniFrom(host);
                             }
-                            var ilnk = itmp2[0];
                             children.Add(new
                             {
                                 name = menu.name,
                                 bgc = menu.mobi_bgc,
                                 icon = string.IsNullOrEmpty(menu.icon) ? "/svg/app.svg" : menu.icon.IndexOf("//") < 0 ? host + menu.icon : menu.icon,
-                                link = string.IsNullOrEmpty(menu.link) || menu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(menu.appto) ? app.app : menu.appto) + ilnk.link : ilnk.link
+                                link = string.IsNullOrEmpty(menu.link) || menu.link[0] == '/' ? "/app/" + (string.IsNullOrEmpty(menu.appto) ? app.app : menu.appto) + linkMenu.link : linkMenu.link
                             });
                         }
                     }
@@ -686,8 +683,8 @@ namespace WebSite.Controllers
                 var account = db.Account.Where(a => a.wkey == wkey.wkey && a.sid == _sid).AsEnumerable().FirstOrDefault();
                 if (account != null)
                 {
-                    var waterMakr = account.name + account.account;
-                    return base.Json(new { success = true, message = "data:image/png;base64," + System.Convert.ToBase64String(Utility.GenerateWaterMark(waterMakr)) });
+                    var waterMark = account.name + account.account;
+                    return base.Json(new { success = true, message = "data:image/png;base64," + System.Convert.ToBase64String(Utility.GenerateWaterMark(waterMark)) });
                 }
             }
             catch
@@ -755,9 +752,9 @@ namespace WebSite.Controllers
                 {
                     accessdomain = "https://" + domain;
                 }
-                var fmf = this.Request.Form.Files[0];
-                var b = Welnonex.Convert.ToBytes(fmf.OpenReadStream());
-                var ext = fmf.FileName.LastIndexOf('.') < 0 ? "" : fmf.FileName.Substring(fmf.FileName.LastIndexOf('.')).ToLower();
+                var formFile = this.Request.Form.Files[0];
+                var bytes = Welnonex.Convert.ToBytes(formFile.OpenReadStream());
+                var ext = formFile.FileName.LastIndexOf('.') < 0 ? "" : formFile.FileName.Substring(formFile.FileName.LastIndexOf('.')).ToLower();
                 var path = folder + "/" + DateTools.GetNow().ToString("yyyyMMdd") + "/" + StringUtil.CreateRndStrE(10) + ext;
                 if (storage == "local")
                 {
@@ -771,7 +768,7 @@ namespace WebSite.Controllers
                         }
                         using (var fs = new System.IO.FileStream(file, System.IO.FileMode.CreateNew))
                         {
-                            fs.Write(b, 0, b.Length);
+                            fs.Write(bytes, 0, bytes.Length);
                             result.success = true;
                         }
                     }
@@ -786,7 +783,7 @@ namespace WebSite.Controllers
                     if (ali.isUsing)
                     {
                         string msg;
-                        result.success = ali.writeFile("/" + path, b, out msg);
+                        result.success = ali.writeFile("/" + path, bytes, out msg);
                         result.message = msg;
                     }
                     else
@@ -800,7 +797,7 @@ namespace WebSite.Controllers
                     if (qcl.isUsing)
                     {
                         string msg;
-                        result.success = qcl.writeFile("/" + path, b, out msg);
+                        result.success = qcl.writeFile("/" + path, bytes, out msg);
                         result.message = msg;
                     }
                     else
@@ -814,8 +811,8 @@ namespace WebSite.Controllers
                     {
                         success = true,
                         message = "SUCCESS",
-                        name = fmf.FileName,
-                        size = fmf.Length.ToString(),
+                        name = formFile.FileName,
+                        size = formFile.Length.ToString(),
                         type = ext,
                         path = "/" + path,
                         url = accessdomain + "/" + path
@@ -837,7 +834,7 @@ namespace WebSite.Controllers
             var code = urls.Length > 2 ? urls[2] : "";
             var keystr = Models.Setting.Get(wkey.wkey, "Token", "", db);
             var topath = Request.Path.Value.Replace("/transfer/" + uid + "/" + code, "").TrimEnd('/');
-            var teskey = Encryptor.Md5Encryptor16(uid + topath + keystr).ToLower();
+            var sign = Encryptor.Md5Encryptor16(uid + topath + keystr).ToLower();
             if (string.IsNullOrEmpty(uid))
             {
                 errorTitle = "缺少“uid”参数";
@@ -848,7 +845,7 @@ namespace WebSite.Controllers
                 errorTitle = "缺少“code”参数";
                 return ErrorMsg("格式：transfer/{uid}/{code}/{path1}/{path2}/{path3}");
             }
-            if (string.IsNullOrEmpty(keystr) || code.ToLower() != teskey)
+            if (string.IsNullOrEmpty(keystr) || code.ToLower() != sign)
             {
                 Welnonex.Log.Loger.Error("授权验证失败:" + topath);
                 var organ = Models.Setting.Get(wkey.wkey, "OrganName", "", db);
@@ -904,9 +901,9 @@ namespace WebSite.Controllers
                 errorTitle = "ConsoleUrl参数未配置";
                 return ErrorMsg("ConsoleUrl参数未配置，请到系统设置中设置");
             }
-            var facceptUrl = consoleUrl + "/api/xsession?key=" + stoken;
+            var checkUrl = consoleUrl + "/api/xsession?key=" + stoken;
             var topath = Request.Path.Value.Replace("/console/", "/").TrimEnd('/');
-            var tresult = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(Welnonex.XServer.Common.GetResponseString(facceptUrl));
+            var tresult = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(Welnonex.XServer.Common.GetResponseString(checkUrl));
             if (tresult.success == "True")
             {
                 var sid = tresult.sid.ToString();

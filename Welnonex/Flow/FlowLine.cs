@@ -46,41 +46,41 @@ namespace Welnonex.Flow
         {
             // Every condition must hold for the line to pass. An empty or missing Compares list (the
             // designer saves lines without one) lets the line pass.
-            bool bl = true;
+            bool pass = true;
             foreach (DataCompare dataCompare in Compares ?? new List<DataCompare>())
             {
                 // For ">", "<", ">=" and "<=" both the condition value and the form field must parse
                 // as decimal, or decimal.Parse throws; "=" and "!=" parse nothing, so text fields
                 // compare too. A field missing from the form data also throws.
                 bool text = dataCompare.Operation == DataCompare.Equal || dataCompare.Operation == DataCompare.NotEqual;
-                decimal left = text ? 0 : decimal.Parse(dataCompare.Value);
-                decimal right = text ? 0 : decimal.Parse(frmDataJson.GetValue(dataCompare.FieldName).ToString());
+                decimal value = text ? 0 : decimal.Parse(dataCompare.Value);
+                decimal fieldValue = text ? 0 : decimal.Parse(frmDataJson.GetValue(dataCompare.FieldName).ToString());
                 switch (dataCompare.Operation)
                 {
                     // "=" and "!=" compare the text, so "5" and "5.0" are not equal.
                     case "=":
-                        bl &= dataCompare.Value == frmDataJson.GetValue(dataCompare.FieldName).ToString();
+                        pass &= dataCompare.Value == frmDataJson.GetValue(dataCompare.FieldName).ToString();
                         break;
                     case "!=":
-                        bl &= dataCompare.Value != frmDataJson.GetValue(dataCompare.FieldName).ToString();
+                        pass &= dataCompare.Value != frmDataJson.GetValue(dataCompare.FieldName).ToString();
                         break;
                     // The form value is on the left of the operator. With Value "1000" and ">", a
                     // form value of 1500 passes.
                     case ">":
-                        bl &= right > left;
+                        pass &= fieldValue > value;
                         break;
                     case "<":
-                        bl &= right < left;
+                        pass &= fieldValue < value;
                         break;
                     case ">=":
-                        bl &= right >= left;
+                        pass &= fieldValue >= value;
                         break;
                     case "<=":
-                        bl &= right <= left;
+                        pass &= fieldValue <= value;
                         break;
                 }
             }
-            return bl;
+            return pass;
         }
     }
 

@@ -8,10 +8,10 @@ namespace prirovia.Migrations
     public partial class v2311 : Migration
     {
         /// <summary>
-        /// This is the model EF Core compares against when it scaffolds the next migration. Editing
-        /// it changes what later migrations generate, not the live database. It must match the
-        /// model as it stood after this migration's Up ran, or the next diff will emit spurious or
-        /// missing column changes.
+        /// The model as it stood after this migration's Up ran. EF Core passes it to the SQL
+        /// generator when it applies this migration, and rebuilds the snapshot from it when the
+        /// migration after this one is removed. The next migration is diffed against
+        /// MyContextModelSnapshot, not against this model.
         /// </summary>
         protected override void BuildTargetModel(ModelBuilder modelBuilder)
         {
@@ -22,8 +22,8 @@ namespace prirovia.Migrations
                 .HasAnnotation("ProductVersion", "7.0.8")
                 .HasAnnotation("Relational:MaxIdentifierLength", 64);
 
-            // Entity names are CLR full type names given as strings. The class Models.Account must
-            // keep this name and namespace, or EF treats it as a dropped table plus a new one.
+            // Entity names are CLR full type names given as strings. Tables are matched by their
+            // ToTable name, so renaming the class Models.Account alone changes no table.
             modelBuilder.Entity("Models.Account", b =>
                 {
                     // Every primary key in this snapshot is a varchar(50) string with no value
@@ -126,8 +126,8 @@ namespace prirovia.Migrations
                     b.HasKey("id");
 
                     // ToTable fixes the physical name. Renaming the entity or property in code
-                    // does not rename prirovia_account, and changing this string produces a table
-                    // rename in the next migration.
+                    // does not rename prirovia_account; changing the [Table] name on Account
+                    // produces a table rename in the next migration, editing this string does not.
                     b.ToTable("prirovia_account");
                 });
 
@@ -643,8 +643,8 @@ namespace prirovia.Migrations
                         .HasColumnType("varchar(15)")
                         .HasMaxLength(15);
 
-                    // The primary key is key. Changing it to id would make the next migration drop
-                    // and recreate the primary key on prirovia_organ.
+                    // The primary key is key. Moving [Key] on Organ to id would make the next
+                    // migration drop and recreate the primary key on prirovia_organ.
                     b.HasKey("key");
 
                     b.ToTable("prirovia_organ");

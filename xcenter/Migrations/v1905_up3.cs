@@ -68,8 +68,8 @@ namespace xcenter.Migrations
                 newName: "module");
 
             // The recreated columns come back nullable and empty. Their lengths (30, 150 and 150)
-            // must match the model that came before this migration, or the next migration
-            // generated against it will try to alter them.
+            // must match the model that came before this migration, or the downgraded database
+            // no longer matches that model.
             migrationBuilder.AddColumn<string>(
                 name: "code",
                 table: "flow_instance",
@@ -465,7 +465,7 @@ namespace xcenter.Migrations
                 });
 
             // This entity lives in a different namespace from the rest, but it belongs to the same
-            // context and is included in the same snapshot.
+            // context and is included in the same target model.
             modelBuilder.Entity("Welnonex.Flow.Models.FlowInstance", b =>
                 {
                     b.Property<string>("id").ValueGeneratedOnAdd().HasMaxLength(50);
@@ -506,8 +506,8 @@ namespace xcenter.Migrations
 
                     b.Property<long>("trigger");
 
-                    // The 250-character limit matches the AddColumn call in Up; changing one
-                    // without the other makes the next migration emit an alter.
+                    // The 250-character limit matches the AddColumn call in Up; the two must be
+                    // changed together, or this model no longer describes the column Up adds.
                     b.Property<string>("view_url").HasMaxLength(250);
 
                     // wkey is optional here, unlike in the non-flow tables, so flow rows can exist
